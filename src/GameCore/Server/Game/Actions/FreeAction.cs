@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using GameCore.Data;
+using GameCore.Common;
+using UnityEngine;
+
+namespace GameCore.Server.Game.Actions
+{
+    public static class FreeAction
+    {
+        public static Dictionary<PlayerObject, float> dictUserRepairGenerators = new Dictionary<PlayerObject, float>();
+        /// <summary>
+        /// Records when a player last used the action. CheckUserUseAction treats them as still
+        /// acting for 0.5 s afterwards, so callers must record again within that window. Entries
+        /// are never removed.
+        /// </summary>
+        public static void UserUseAction(PlayerObject target)
+        {
+            if (dictUserRepairGenerators.ContainsKey(target))
+                dictUserRepairGenerators[target] = Time.realtimeSinceStartup;
+            else
+                dictUserRepairGenerators.Add(target, Time.realtimeSinceStartup);
+        }
+        public static bool CheckUserUseAction(PlayerObject target)
+        {
+            if (!dictUserRepairGenerators.ContainsKey(target))
+                return false;
+
+            return (Time.realtimeSinceStartup - dictUserRepairGenerators[target] < 0.5f);
+        }
+
+        public static void Step(PlayerObject target)
+        {
+            if (target.state.state.value != PlayerState.Hanged) return;
+
+            if (target.freeProgress.value >= 1)
+            {
+                ActionManager.Do(target, ActionManager.PlayerAction.SetState, PlayerState.Wounded);
+                // Progress is zeroed before it is reported, so a finished freeing is sent as 0
+                // along with the Wounded state.
+                target.freeProgress.value = 0;
+            }
+
+            ActionManager.Do(target, ActionManager.PlayerAction.Free, target.freeProgress.value);
+        }
+    }
+}
