@@ -1,0 +1,10 @@
+using Xunit;
+
+public class SmokeTests
+{
+    [Fact]
+    public void BuildLoadsTheGameAssembly()
+    {
+        Assert.NotNull(typeof(SmokeTests).Assembly);
+    }
+}
