@@ -12,7 +12,7 @@ using GameCore.Server.Game;
 using GameCore.Profile;
 using GameCore.Common;
 using GameCore.Common.Game;
-using GameCore.Common.ActionManager;
+using static GameCore.Common.ActionManager;
 using GameCore.Common.Lobby;
 using GameCore.Common.Game.Objects;
 using GameCore.UI.Map;
@@ -444,11 +444,11 @@ public class Level : MonoBehaviour
 
 	void PlayerDeadFinish()
 	{
-		GameLogic.Quit(forced: false, win: false);
+		GameLogic.Quit(force: false, win: false);
 	}
 	void PlayerEscapedFinish()
 	{
-		GameLogic.Quit(forced: false, win: true);
+		GameLogic.Quit(force: false, win: true);
 	}
 
 

@@ -38,6 +38,7 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
+        public override string ToString() { return text; }
     }
 
     public class Texture : Object

@@ -327,7 +327,7 @@ namespace GameCore.Data
         public bool CheckActiveFirstAid()
         {
             foreach (var slot in slots)
-                if (slot != null && slot.value != null && (slot.value as FirstAid) != null)
+                if (slot != null && slot.value != null && (slot.value as GameCore.Common.Game.Items.FirstAid) != null)
                     if (slot.value.active.value)
                         return true;
             return false;
@@ -520,7 +520,7 @@ namespace GameCore.Data
 			if (healCheck >= 0.01f)
 			{
 				healCheck -= 0.01f;
-				HealSpeedUpCheck(playerObject, 0.01f * playerObject.GetModifier("pain.chance"));
+				HealSpeedUpCheck(playerObject, 0.01f * playerObject.GetModifier("heal.chance"));
 			}
 		}
 		

@@ -11,7 +11,7 @@ namespace GameCore.Tools
         /// A 2D point (x, y) maps to (x, height, -y); for example, (3, 4) becomes (3, 0, -4). An
         /// empty point maps to Vector3.zero.
         /// </summary>
-        public static Vector3 Convert2DToTopDown(Point input, float y = 0.0f)
+        public static Vector3 Convert2DToTopDown(this Point input, float y = 0.0f)
         {
             if (input.empty) {
                 return Vector3.zero;
@@ -20,7 +20,7 @@ namespace GameCore.Tools
             return new Vector3(input.x, y, -input.y);
         }
 
-        public static Point ConvertTopDownTo2D(Vector3 input)
+        public static Point ConvertTopDownTo2D(this Vector3 input)
         {
             // The inverse mapping drops height: (3, 0, -4) gives back (3, 4).
             return new Point(input.x, -input.z);
@@ -29,7 +29,7 @@ namespace GameCore.Tools
         /// <summary>
         /// Despite its name, this queries the nearest A* node rather than casting a ray.
         /// </summary>
-        public static Vector3 HeightRaycast(Point position, Point heightOverride = default(Point))
+        public static Vector3 HeightRaycast(this Point position, Point heightOverride = default(Point))
         {
             if (heightOverride == default(Point)) {
                 var node = AstarPath.active.GetNearest(Convert2DToTopDown(position));

@@ -16,7 +16,7 @@ using Net;
 using Pathfinding;
 using UniRx;
 using UnityEngine;
-using Effect = GameCore.Common.Game.Effects.Effect;
+using Effect = GameCore.Common.Game.Effects.BaseEffect;
 using Object = UnityEngine.Object;
 
 namespace GameCore.Common.Game

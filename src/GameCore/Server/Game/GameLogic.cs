@@ -160,7 +160,7 @@ namespace GameCore.Server.Game
                     {
                         chest.gold = NGUITools.RandomRange(minDropGold, maxDropGold);
                     }
-                    else if (r <= dropAppearTime)
+                    else if (r <= chanceToDropGold + chanceToDropHeart)
                     {
                         chest.heart = 1;
                     }

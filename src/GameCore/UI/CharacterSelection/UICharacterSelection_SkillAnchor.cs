@@ -4,6 +4,7 @@ using GameCore.Data;
 using ResourceCollection;
 using GameCore.Unit.Hero;
 using GameCore.Common.AudioSystem;
+using Galvaro.Tools;
 
 namespace GameCore.UI.CharacterSelection
 {

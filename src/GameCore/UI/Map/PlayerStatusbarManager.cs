@@ -98,9 +98,9 @@ namespace GameCore.UI.Map
 		{
 			GameCore.Common.Game.Abilities.BaseAbility ability = checkResult.ability;
 			IMapObject target = checkResult.target;
-			AbilityStatus status = checkResult.status;
+			GameCore.Common.Game.Abilities.AbilityStatus status = checkResult.status;
 			// Statuses at NOT_READY or above may be routed to our own status bar.
-			bool flag = status >= AbilityStatus.NOT_READY;
+			bool flag = status >= GameCore.Common.Game.Abilities.AbilityStatus.NotReady;
 			// Events for unregistered targets are ignored.
 			if (!this.dictOfTargets.ContainsKey(target.GetUniqueID()))
 			{

@@ -51,7 +51,7 @@ namespace GameCore.Common.Game.Abilities
             // The speed change applies only in the normal state.
             EffectProcessor.ApplyEffect(carrier, new SpeedModifyEffect(speed, new string[] { "normal" }), duration);
             EffectProcessor.ApplyEffect(carrier, new ChainsawEffect(), duration);
-            carrier.soundStream.Send(AudioList.Attack);
+            carrier.soundStream.Send(AudioList.Attack, 0);
         }
 
         /// <summary>

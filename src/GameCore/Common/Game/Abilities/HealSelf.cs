@@ -12,7 +12,7 @@ namespace GameCore.Common.Game.Abilities
                 if (carrier.timerHealByOther > 0) return false;
                 // A first-aid item or a ready skill allows self-healing; inProcess keeps it active
                 // while the healing is running.
-                return carrier.GetItem<FirstAid>() != null || selfHealing != null && selfHealing.ready || inProcess;
+                return carrier.GetItem<GameCore.Common.Game.Items.FirstAid>() != null || selfHealing != null && selfHealing.ready || inProcess;
             }
         }
 
@@ -29,7 +29,7 @@ namespace GameCore.Common.Game.Abilities
                 var selfHealing = carrier.GetSkill<SelfHealing>();
                 if (!carrier.CheckActiveFirstAid())
                 {
-                    if (carrier.GetItem<FirstAid>() != null)
+                    if (carrier.GetItem<GameCore.Common.Game.Items.FirstAid>() != null)
                     {
                         if (selfHealing == null || !selfHealing.ready) return false;
                     }

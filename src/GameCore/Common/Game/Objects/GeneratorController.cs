@@ -1,5 +1,5 @@
 using GameCore.Common.AudioSystem;
-using GameCore.Common.Game.Objects.Particles;
+using Particles;
 using GameCore.Data;
 using GameCore.Data.MapObjects;
 using GameCore.Tools.Physic;

@@ -35,7 +35,7 @@ namespace GameCore.Server.Game.Actions
                     {
                         ActionManager.Do(target, ActionManager.PlayerAction.SetState, PlayerState.Adrenaline);
                         if (target.isOurPlayerObject)
-                            Net.StatisticRequest.Send(StatRequestType.RushMan);
+                            global::Net.StatisticRequest.Send(global::Net.StatRequestType.RushMan);
                         // Adrenaline lasts durationMultilpier seconds. Wounded is applied only if
                         // nothing else changed the state meanwhile.
                         yield return new WaitForSeconds(target.durationMultilpier);
@@ -69,7 +69,7 @@ namespace GameCore.Server.Game.Actions
                     SpawnPoint sp = GameLogic.GetRandomSpawnPoint(SpawnType.Gallows, true);
                     ActionManager.Do(target, ActionManager.PlayerAction.Hang, sp);
                     if (target.isOurPlayerObject)
-                        Net.StatisticRequest.Send(StatRequestType.HitMan);
+                        global::Net.StatisticRequest.Send(global::Net.StatRequestType.HitMan);
                     GameCore.Data.RewardsController.maniakCatchCount++;
                     player.expStream.Send(50, false);
                     break;

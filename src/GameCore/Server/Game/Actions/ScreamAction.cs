@@ -22,7 +22,7 @@ namespace GameCore.Server.Game.Actions
                 {
                     if (target.timeBeforeScreamPain > 0)
                     {
-                        ActionManager.Do(target, ActionManager.PlayerAction.Scream, new Scream(target, Scream.PAIN));
+                        ActionManager.Do(target, ActionManager.PlayerAction.Scream, new Scream(target, Scream.PAIN, 1f));
                     }
                     target.timeBeforeScreamPain = GameLogic.random.GetRandomFromRange(20f, 40f);
                 }

@@ -133,9 +133,9 @@ namespace GameCore.UI.Map.Abilities
         public void UpdateState(AbilityStatus status)
         {
             // Relies on the enum order: each later status includes the earlier ones.
-            bool cdRun = status >= AbilityStatus.CooldownRun;
-            bool cdEnded = status >= AbilityStatus.CooldownEnd;
-            bool allStrogy = status >= AbilityStatus.AllStrogy;
+            bool cdRun = status >= AbilityStatus.NotReady;
+            bool cdEnded = status >= AbilityStatus.Available;
+            bool allStrogy = status >= AbilityStatus.Active;
 
             ReactiveUI.SetActiveSafe(this.container, cdRun);
             // The title is shown only when the ability is aimed at this button's own target.

@@ -1,3 +1,4 @@
+using GameCore.Data;
 using GameCore.Data.MapObjects;
 using GameCore.Server.Game;
 using GameCore.Tools;

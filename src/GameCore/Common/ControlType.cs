@@ -1,0 +1,11 @@
+namespace GameCore.Enums
+{
+    /// <summary>
+    /// How the local player steers the character.
+    /// </summary>
+    public enum ControlType
+    {
+        Touch,
+        Joystick
+    }
+}
