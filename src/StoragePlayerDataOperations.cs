@@ -147,6 +147,12 @@ public class StoragePlayerDataOperations : MonoBehaviour
         }
     }
 
+    public static void AddGold(int count)
+    {
+        StoragePlayerData.inst.gold += count;
+        CharactersStorage.Save();
+    }
+
     public static void SkillUpgrade(int characterId, int skillPos)
     {
         int skillPoint = GetSkillPoint(characterId);

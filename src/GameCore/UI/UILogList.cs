@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using ExitGames.Client.Photon.LoadBalancing;
 using GameCore.Common;
 using GameCore.Common.Lobby;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.Data;
 using GameCore.UI.Common;
 using Galvaro.Tools;
@@ -70,7 +70,7 @@ namespace GameCore.UI
         {
             get
             {
-                return PanelPool.Get<UILogList>();
+                return StateMachine.PanelPool.Get<UILogList>();
             }
         }
 
@@ -79,7 +79,7 @@ namespace GameCore.UI
         /// Always records the entry; isShow only decides whether it also goes to the NGUI debug
         /// overlay, and that still needs the saved display setting.
         /// </summary>
-        public static void Log(string textValue, Tag tagValue, bool isShow)
+        public static void Log(string textValue, Tag tagValue, bool isShow = true)
         {
             LogClass logC = new LogClass(textValue, tagValue);
 

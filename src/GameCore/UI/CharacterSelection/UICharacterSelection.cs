@@ -15,7 +15,7 @@ using GameCore.Data.Logic;
 using GameCore.Common.AudioSystem;
 using GameCore.Common.Game.Items;
 using GameCore.Common.Game.Skills;
-using HeartEnergyRegeneration;
+using static HeartEnergyRegeneration;
 using ResourceCollection;
 
 namespace GameCore.UI.CharacterSelection

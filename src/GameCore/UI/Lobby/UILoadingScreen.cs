@@ -1,4 +1,4 @@
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Common;
 using GameCore.Tools;
 

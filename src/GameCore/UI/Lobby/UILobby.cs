@@ -1,5 +1,5 @@
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Common;
 using GameCore.Common.AudioSystem;
 using GameCore.UI.CharacterSelection;
@@ -41,7 +41,7 @@ int currentTimerLabel = 0;
 UserData currentUser;
 
 
-public static UILobby instance {get{ return PanelPool.Get<UILobby>(); }}
+public static UILobby instance {get{ return StateMachine.PanelPool.Get<UILobby>(); }}
 
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System.Linq;
 using GameCore.Common;
 using GameCore.Common.Game.Controller.AI;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Common;
 using GameCore.Common.AudioSystem;
 using GameCore.UI.CharacterSelection;
@@ -34,7 +34,7 @@ int currentTimerLabel = 0;
 UserData currentUser;
 
 
-public static UILobbyAITest instance {get{ return PanelPool.Get<UILobbyAITest>(); }}
+public static UILobbyAITest instance {get{ return StateMachine.PanelPool.Get<UILobbyAITest>(); }}
 
 
 public void SpawnPlayers () {

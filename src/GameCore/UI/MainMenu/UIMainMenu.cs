@@ -1,6 +1,6 @@
 using GameCore.Common;
 using GameCore.Common.AudioSystem;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.Data;
 using GameCore.UI.CharacterSelection;
 using GameCore.UI.Common;
@@ -20,7 +20,7 @@ namespace GameCore.UI.MainMenu
         {
             get
             {
-                return PanelPool.Get<UIMainMenu>();
+                return StateMachine.PanelPool.Get<UIMainMenu>();
             }
         }
 

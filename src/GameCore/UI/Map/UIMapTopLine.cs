@@ -9,7 +9,7 @@ using GameCore.UI.Prefab;
 using GameCore.UI.Common;
 using GameCore.UI.Map.Minimap;
 using GameCore.Common.AudioSystem;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 
 namespace GameCore.UI.Map
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using GameCore.Common;
 using GameCore.Common.AudioSystem;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.Data;
 using GameCore.UI.Common;
 using GameCore.UI.CharacterSelection;
@@ -22,7 +22,7 @@ namespace GameCore.UI.Rewards
     /// </summary>
     public class UIRewards : MonoBehaviour, UIRootNode
     {
-        public static UIRewards instance { get { return PanelPool.Get<UIRewards>(); } }
+        public static UIRewards instance { get { return StateMachine.PanelPool.Get<UIRewards>(); } }
         private bool isAwaked = false;
 
         public TweenAlpha blackBackTA;
@@ -369,7 +369,7 @@ namespace GameCore.UI.Rewards
             }
 
 
-            if (Level.instance.characters[PlayerObject.ourPlayerObject].state.role == MapObjectRole.Survivor)
+            if (Level.instance.characters[PlayerObject.ourPlayerObject].state.role == Role.Survivor)
             {
                 if (winManiac)
                 {

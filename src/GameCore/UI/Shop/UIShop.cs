@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using GameCore.Common;
 using GameCore.Common.AudioSystem;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Common;
 
 using MiniJSON;
@@ -20,7 +20,7 @@ namespace GameCore.UI.Shop
     /// </summary>
     public class UIShop : MonoBehaviour, UIRootNode
     {
-        public static UIShop instance { get { return PanelPool.Get<UIShop>(); } }
+        public static UIShop instance { get { return StateMachine.PanelPool.Get<UIShop>(); } }
 
         private static EventDelegate.Callback dhd;
 

@@ -75,7 +75,7 @@ namespace GameCore.UI.Shop
                     UILogList.Log("### ADD GOLD = " + pd.goldCount + " = " + goldAll.ToString(), UILogList.Tag.Purchase);
                     StoragePlayerDataOperations.AddGold(goldAll);
 
-                    TooltipManager.instance.SetSpeachText(TooltipManager.instance.gameObject, "ПОЛУЧЕНО ЗОЛОТО В РАЗМЕРЕ " + goldAll.ToString() + " !!!", 3);
+                    TooltipManager.instance.SetSpeachText(TooltipManager.instance.gameObject, "ПОЛУЧЕНО ЗОЛОТО В РАЗМЕРЕ " + goldAll.ToString() + " !!!", 3, TooltipManager.BubbleDir.Up_HorizontalAuto);
                     break;
                 }
             }

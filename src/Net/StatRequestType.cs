@@ -1,0 +1,13 @@
+namespace Net
+{
+    /// <summary>
+    /// Named game events for StatisticRequest.
+    /// </summary>
+    public enum StatRequestType
+    {
+        LevelUp,
+        SkillUpgrade,
+        RushMan,
+        HitMan
+    }
+}
