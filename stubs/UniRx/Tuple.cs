@@ -1,0 +1,15 @@
+// Stand-in for UniRx: only its Tuple, kept as a class since the callers compare it with null.
+namespace UniRx
+{
+    public class Tuple<T1, T2>
+    {
+        public T1 Item1 { get; private set; }
+        public T2 Item2 { get; private set; }
+
+        public Tuple(T1 item1, T2 item2)
+        {
+            Item1 = item1;
+            Item2 = item2;
+        }
+    }
+}
