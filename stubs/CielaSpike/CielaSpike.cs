@@ -1,2 +1,2 @@
 // Stand-in for CielaSpike (threaded coroutines): only the namespace that Level.cs imports.
-namespace CielaSpike {}
+namespace CielaSpike { internal static class NamespaceMarker { } }

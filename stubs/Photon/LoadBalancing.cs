@@ -1,2 +1,2 @@
 // Stand-in for the Photon client library: only the namespace that UILogList.cs imports.
-namespace ExitGames.Client.Photon.LoadBalancing {}
+namespace ExitGames.Client.Photon.LoadBalancing { internal static class NamespaceMarker { } }

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace PluginsRoot.ZergRush {}
+namespace PluginsRoot.ZergRush { internal static class NamespaceMarker { } }
 
 public enum Priority
 {
