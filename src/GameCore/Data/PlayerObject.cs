@@ -520,7 +520,7 @@ namespace GameCore.Data
 			if (healCheck >= 0.01f)
 			{
 				healCheck -= 0.01f;
-				HealSpeedUpCheck(playerObject, 0.01f * playerObject.GetModifier("heal.chance"));
+				HealSpeedUpCheck(playerObject, 0.01f * playerObject.GetModifier("pain.chance"));
 			}
 		}
 		

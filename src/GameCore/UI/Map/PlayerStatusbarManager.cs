@@ -99,7 +99,7 @@ namespace GameCore.UI.Map
 			GameCore.Common.Game.Abilities.BaseAbility ability = checkResult.ability;
 			IMapObject target = checkResult.target;
 			GameCore.Common.Game.Abilities.AbilityStatus status = checkResult.status;
-			// Statuses at NOT_READY or above may be routed to our own status bar.
+			// Statuses at NotReady or above may be routed to our own status bar.
 			bool flag = status >= GameCore.Common.Game.Abilities.AbilityStatus.NotReady;
 			// Events for unregistered targets are ignored.
 			if (!this.dictOfTargets.ContainsKey(target.GetUniqueID()))

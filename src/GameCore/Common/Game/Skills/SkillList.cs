@@ -173,7 +173,7 @@ namespace GameCore.Common.Game.Skills
 
         protected override void Process()
         {
-            Effects.EffectProcessor.ApplyEffect(this.carrier, new Effects.ChanceEffect(painChance, "heal"));
+            Effects.EffectProcessor.ApplyEffect(this.carrier, new Effects.ChanceEffect(painChance, "pain"));
         }
     }
 
