@@ -1,7 +1,11 @@
 // The host: Unity's part, no game logic. Runs the frame loop with simulated time and turns typed
 // commands into the input Unity and NGUI's camera would send: tap, wait, key, stick, show, quit.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -16,15 +20,50 @@ public static class Host
     public static void Start()
     {
         EngineHost.Reset();
-        foreach (var t in typeof(GameCore.Common.StateMachine).Assembly.GetTypes())
-        {
-            if (t.ContainsGenericParameters) continue;
-            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-            if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
-        }
+        ResetStatics();
         Scene.Build();
         Step();
+    }
+
+    // The game's static fields as they were at the first start (lists and dictionaries with
+    // their items), put back at each later start, as a new process would have them.
+    static List<(FieldInfo field, object value, object[] items)> statics;
+
+    static void ResetStatics()
+    {
+        if (statics == null)
+        {
+            statics = new List<(FieldInfo, object, object[])>();
+            foreach (var t in typeof(GameCore.Common.StateMachine).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral) continue;
+                    var v = f.GetValue(null);
+                    object[] items = v is IDictionary d ? d.Keys.Cast<object>().Select(k => (object)new DictionaryEntry(k, d[k])).ToArray()
+                        : v is IList l && !(v is Array) ? l.Cast<object>().ToArray() : null;
+                    statics.Add((f, v, items));
+                }
+            }
+            return;
+        }
+        foreach (var (f, v, items) in statics)
+        {
+            if (!f.IsInitOnly) f.SetValue(null, v);
+            if (v is IDictionary d)
+            {
+                d.Clear();
+                foreach (DictionaryEntry e in items) d[e.Key] = e.Value;
+            }
+            else if (items != null)
+            {
+                var l = (IList)v;
+                l.Clear();
+                foreach (var e in items) l.Add(e);
+            }
+        }
     }
 
     public static void Step()
