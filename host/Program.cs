@@ -69,7 +69,7 @@ public static class Host
     public static void Step()
     {
         // A moment of real time, so that the web requests of the game come in as they would.
-        Thread.Sleep(1);
+        Thread.Sleep(2);
         EngineHost.Step(Frame);
     }
 

@@ -138,6 +138,10 @@ public static class Scene
         ["UICharacterSelection_CharacterFrame.mainFrame"] = g => Add(g, "UIWidget"),
         ["UICharacterSelection_CharacterFrame.mainFrameOverlay"] = g => Add(g, "UIWidget"),
         ["UICharacterSelection_SkillWindow.labelBuy"] = g => Add(g.transform.parent.gameObject, "GalvaroWidgetPositioner"),
+        ["UILobby_CharAnimator.sprCharacter"] = g => Add(g, "TweenColor", "TweenAlpha"),
+        ["UILobby_CharAnimator.objAvatar"] = g => Add(g, "TweenScale", "TweenPosition"),
+        ["UILobby_CharAnimator.labelPlayerName"] = g => Add(g, "TweenPosition", "TweenAlpha"),
+        ["UILobby_CharAnimator.labelCharacterName"] = g => Add(g, "TweenPosition", "TweenAlpha"),
         ["UIShopNew_Items.prefab"] = g => Prefab(g, "UIShopNew_ItemsItem"),
     };
 
@@ -147,16 +151,13 @@ public static class Scene
         ["UIShopNew_Folders"] = new[] { "GalvaroSimpleButton" },
     };
 
-    // Array and list fields get this many elements, unless listed.
+    // Array and list fields get this many elements; the minimap has a colour per event.
     const int DefaultCount = 4;
-    static readonly Dictionary<string, int> Counts = new Dictionary<string, int>();
 
     static readonly Assembly game = Assembly.Load("Game");
     static readonly Type[] componentTypes = new[] { game, typeof(GameObject).Assembly }
         .SelectMany(a => a.GetTypes()).Where(t => typeof(Component).IsAssignableFrom(t)).ToArray();
     static readonly HashSet<Component> filled = new HashSet<Component>();
-
-    public static GameObject Root(string name) { return GameObject.Find("/" + name); }
 
     // Builds the scene and wakes it; the first frame (Step) then runs the Starts.
     public static void Build()
@@ -451,7 +452,10 @@ public static class Scene
 
     static bool IsRef(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 
-    static int Count(string key) { int n; return Counts.TryGetValue(key, out n) ? n : DefaultCount; }
+    static int Count(string key)
+    {
+        return key == "UIMinimap.colors" ? Enum.GetValues(game.GetTypes().First(t => t.Name == "MinimapEvent")).Length : DefaultCount;
+    }
 
     // Unity's serialized fields: public or [SerializeField], not [NonSerialized], not static.
     static IEnumerable<FieldInfo> SerializedFields(Type t)

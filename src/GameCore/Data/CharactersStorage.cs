@@ -394,6 +394,7 @@ namespace GameCore.Data
         public static void ForceRewriteSaveFile()
         {
             Local = new CharactersStorage();
+            Local.storagePlayerDataValue = new StoragePlayerData();
             Save();
             Local = null;
             Local = LocalValue;

@@ -186,8 +186,8 @@ namespace GameCore.UI.Shop
 
         void UpdateTimers()
         {
-            canLootItem = UpdateTimer(btnItemBox.transform.GetComponentInChildren<UILabel>(), StoragePlayerData.inst.timerBoxItem);
-            canLootHeart = UpdateTimer(btnHeartBox.transform.GetComponentInChildren<UILabel>(), StoragePlayerData.inst.timerBoxHeart);
+            canLootItem = UpdateTimer(btnItemBox.transform.GetComponentInChildren<UILabel>(true), StoragePlayerData.inst.timerBoxItem);
+            canLootHeart = UpdateTimer(btnHeartBox.transform.GetComponentInChildren<UILabel>(true), StoragePlayerData.inst.timerBoxHeart);
         }
 
         /// <summary>
