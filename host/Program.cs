@@ -26,7 +26,8 @@ public static class Host
     }
 
     // The game's static fields as they were at the first start (lists and dictionaries with
-    // their items), put back at each later start, as a new process would have them.
+    // their items, reactive cells as new cells with their first value, the game's own objects made
+    // anew), put back at each later start, as a new process would have them.
     static List<(FieldInfo field, object value, object[] items)> statics;
 
     static void ResetStatics()
@@ -42,7 +43,9 @@ public static class Host
                 {
                     if (f.IsLiteral) continue;
                     var v = f.GetValue(null);
-                    object[] items = v is IDictionary d ? d.Keys.Cast<object>().Select(k => (object)new DictionaryEntry(k, d[k])).ToArray()
+                    object[] items = IsCell(v) ? new[] { v.GetType().GetProperty("value").GetValue(v) }
+                        : IsPlain(v) ? new[] { New(v) }
+                        : v is IDictionary d ? d.Keys.Cast<object>().Select(k => (object)new DictionaryEntry(k, d[k])).ToArray()
                         : v is IList l && !(v is Array) ? l.Cast<object>().ToArray() : null;
                     statics.Add((f, v, items));
                 }
@@ -52,7 +55,18 @@ public static class Host
         foreach (var (f, v, items) in statics)
         {
             if (!f.IsInitOnly) f.SetValue(null, v);
-            if (v is IDictionary d)
+            if (IsCell(v) && !f.IsInitOnly)
+            {
+                // A new cell, without the listeners of the earlier run.
+                var cell = Activator.CreateInstance(v.GetType());
+                cell.GetType().GetProperty("value").SetValue(cell, items[0]);
+                f.SetValue(null, cell);
+            }
+            else if (IsPlain(v))
+            {
+                if (!f.IsInitOnly) f.SetValue(null, New(items[0]));
+            }
+            else if (v is IDictionary d)
             {
                 d.Clear();
                 foreach (DictionaryEntry e in items) d[e.Key] = e.Value;
@@ -64,6 +78,25 @@ public static class Host
                 foreach (var e in items) l.Add(e);
             }
         }
+    }
+
+    static bool IsPlain(object v)
+    {
+        return v != null && v.GetType().Assembly == typeof(GameCore.Common.StateMachine).Assembly && v.GetType().IsClass
+            && !(v is UnityEngine.Object) && !(v is Delegate) && !(v is IEnumerable);
+    }
+
+    // A new object of its class (its field initializers run again), else a copy of the first one.
+    static object New(object v)
+    {
+        return v.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(v.GetType(), true)
+            : typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+    }
+
+    static bool IsCell(object v)
+    {
+        return v != null && v.GetType().GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICell<>));
     }
 
     public static void Step()
@@ -78,11 +111,41 @@ public static class Host
         for (int i = (int)Math.Round(seconds / Frame); i > 0 && !Application.isQuitting; i--) Step();
     }
 
+    // The active object at the path; "name#2" is the third active child of that name (as show
+    // prints it).
+    public static GameObject Find(string path)
+    {
+        var parts = path.Trim('/').Split('/');
+        Transform t = null;
+        foreach (var part in parts)
+        {
+            int hash = part.LastIndexOf('#'), n = 0;
+            string name = hash > 0 && int.TryParse(part.Substring(hash + 1), out n) ? part.Substring(0, hash) : part;
+            if (t == null)
+            {
+                var root = GameObject.Find("/" + name);
+                t = root == null ? null : root.transform;
+            }
+            else t = t.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeInHierarchy).Skip(n).FirstOrDefault();
+            if (t == null) return null;
+        }
+        return t.gameObject.activeInHierarchy ? t.gameObject : null;
+    }
+
+    // Where the object sits in UI units (the sum of its and its parents' local positions).
+    static Vector3 Position(GameObject g)
+    {
+        var p = Vector3.zero;
+        for (var t = g.transform; t != null; t = t.parent) p += t.localPosition;
+        return p;
+    }
+
     // A touch on the object, as NGUI's camera sends it: OnPress(true), a frame with the finger
     // down, then OnPress(false) and OnClick, and a frame.
     public static bool Tap(string path)
     {
-        var g = GameObject.Find(path.StartsWith("/") ? path : "/" + path);
+        Release();
+        var g = Find(path);
         if (g == null) return false;
         UICamera.currentTouchID = -1;
         Input.SetMouseButton(0, true);
@@ -95,9 +158,67 @@ public static class Host
         return true;
     }
 
+    // A finger put on the object, moved to the other object (or by dx dy), and lifted, as NGUI's
+    // camera sends it: OnPress(true), OnDragStart, OnDrag, a frame, OnDragEnd and OnPress(false).
+    public static bool Drag(string path, string to)
+    {
+        Release();
+        var g = Find(path);
+        if (g == null) return false;
+        var target = Find(to);
+        var xy = to.Split(' ');
+        float dx, dy;
+        Vector2 delta;
+        if (target != null) delta = Position(target) - Position(g);
+        else if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy)) delta = new Vector2(dx, dy);
+        else return false;
+        UICamera.currentTouchID = -1;
+        Input.SetMouseButton(0, true);
+        g.transform.SendMessage("OnPress", true);
+        Step();
+        g.transform.SendMessage("OnDragStart");
+        g.transform.SendMessage("OnDrag", delta);
+        Step();
+        g.transform.SendMessage("OnDragEnd");
+        Input.SetMouseButton(0, false);
+        g.transform.SendMessage("OnPress", false);
+        Step();
+        return true;
+    }
+
+    static GameObject held;
+
+    // A finger held still on the object for that long (a touch at its place on the 1280x720 screen,
+    // where a UI unit is a pixel); it lifts before the next command but show.
+    public static bool Hold(string path, float seconds)
+    {
+        Release();
+        held = Find(path);
+        if (held == null) return false;
+        var p = Position(held);
+        UICamera.currentTouchID = 0;
+        Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(Screen.width / 2 + p.x, Screen.height / 2 + p.y) });
+        Input.SetMouseButton(0, true);
+        held.transform.SendMessage("OnPress", true);
+        Wait(seconds);
+        return true;
+    }
+
+    public static void Release()
+    {
+        if (held == null) return;
+        Input.SetTouches();
+        Input.SetMouseButton(0, false);
+        held.transform.SendMessage("OnPress", false);
+        held = null;
+        Step();
+    }
+
     // A key pressed for one frame.
     public static void Key(KeyCode key)
     {
+        Release();
         Input.PressKey(key);
         Step();
         Input.ReleaseKey(key);
@@ -110,22 +231,36 @@ public static class Host
     {
         var sb = new StringBuilder();
         var root = GameObject.Find("/UI Root");
-        if (root != null) Print(root.transform, 0, sb);
+        if (root != null) Print(root.transform, root.name, 0, sb);
         return sb.ToString();
     }
 
-    static bool Print(Transform t, int depth, StringBuilder sb)
+    // A slider shows its value.
+    static bool Print(Transform t, string name, int depth, StringBuilder sb)
     {
         var g = t.gameObject;
         if (!g.activeInHierarchy) return false;
         var label = g.GetComponent<UILabel>();
-        string text = label != null && label.text.Trim() != "" ? ": " + label.text.Replace("\n", " / ") : "";
-        bool button = g.GetComponent<UIButton>() != null || Scene.Get(g, "GalvaroSimpleButton") != null;
+        var slider = g.GetComponent<UISlider>();
+        string text = label != null && label.text.Trim() != "" ? ": " + label.text.Replace("\n", " / ")
+            : slider != null ? ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) : "";
+        var ub = g.GetComponent<UIButton>();
+        bool button = ub != null || Scene.Get(g, "GalvaroSimpleButton") != null || g.GetComponent<UIPopupList>() != null;
+        // A button's picture by its name (the map's ability buttons show only that).
+        if (ub != null && ub.normalSprite2D != null) text = " (" + ub.normalSprite2D.name + ")" + text;
         var inner = new StringBuilder();
         bool any = false;
-        foreach (Transform ch in t) any |= Print(ch, depth + 1, inner);
+        var seen = new Dictionary<string, int>();
+        foreach (Transform ch in t)
+        {
+            if (!ch.gameObject.activeInHierarchy) continue;
+            int n;
+            seen.TryGetValue(ch.name, out n);
+            seen[ch.name] = n + 1;
+            any |= Print(ch, n == 0 ? ch.name : ch.name + "#" + n, depth + 1, inner);
+        }
         if (!any && !button && text == "") return false;
-        sb.Append(' ', 2 * depth).Append(g.name).Append(button ? " [tap]" : "").AppendLine(text);
+        sb.Append(' ', 2 * depth).Append(name).Append(button ? " [tap]" : "").AppendLine(text);
         sb.Append(inner);
         return true;
     }
@@ -140,7 +275,18 @@ public static class Host
             case "tap":
                 if (!Tap(arg)) Console.WriteLine("Host: nothing active at " + arg);
                 break;
+            case "drag":
+                // The first split of the rest into two paths (or a path and dx dy) that works.
+                int at = arg.IndexOf(' ');
+                while (at > 0 && !Drag(arg.Substring(0, at), arg.Substring(at + 1))) at = arg.IndexOf(' ', at + 1);
+                if (at < 0) Console.WriteLine("Host: cannot drag " + arg);
+                break;
+            case "hold":
+                int sp = arg.LastIndexOf(' ');
+                if (sp < 0 || !Hold(arg.Substring(0, sp), float.Parse(arg.Substring(sp + 1), CultureInfo.InvariantCulture))) Console.WriteLine("Host: nothing active at " + arg);
+                break;
             case "wait":
+                Release();
                 Wait(float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
             case "key":
@@ -175,6 +321,8 @@ static class Program
             Console.WriteLine("> " + line.Trim());
             if (!Host.Run(line)) break;
         }
+        // Unity writes the prefs when the application quits.
+        PlayerPrefs.Save();
         return 0;
     }
 }

@@ -38,7 +38,7 @@ public static class Scene
         ["UILobby"] = new string[0],
         ["UILobbyAITest"] = new string[0],
         ["UILoadingScreen"] = new string[0],
-        ["UIMap"] = new[] { "UIMapTopLine", "UIMapBottomLine", "UIMapEffectsIcons", "PlayerStatusbarManager", "UIMapNumericAnimation", "UIMapNumericAnimationExp" },
+        ["UIMap"] = new[] { "UIMapTopLine", "UIMapBottomLine", "UIMapEffectsIcons", "PlayerStatusbarManager", "UIMinimap", "UIMapNumericAnimation", "UIMapNumericAnimationExp" },
         ["UIRewards"] = new string[0],
         ["UILevelUp"] = new string[0],
         ["UISettings"] = new string[0],
@@ -63,8 +63,10 @@ public static class Scene
     {
         ["Character"] = new[] { "AnimationController", "CharacterController" },
         ["effect_GeneratorNotWorking"] = new[] { "GeneratorEffectsController" },
-        ["ObjectMoveToButton"] = new[] { "GoToButton" },
-        ["ObjectStatusbarPlayer"] = new[] { "UIStatusBarPlayer" },
+        ["ObjectMoveToButton"] = new[] { "GoToButton", "UIFollowTarget" },
+        ["ObjectStatusbarPlayer"] = new[] { "UIStatusBarPlayer", "UIFollowTarget" },
+        ["UIAbilityButton"] = new[] { "UIAbilityButton", "UIFollowTarget" },
+        ["DarkCloudPlayerTeleportation"] = new[] { "ParticleEffect" },
         ["Popup"] = new[] { "TweenAlpha" },
     };
 
@@ -91,7 +93,28 @@ public static class Scene
         ["UIShopNew_Boxes.popup"] = "panelDialog",
         ["UICharacterSelection.wgtFrameSelection"] = "Frames/",
         ["UICharacterSelection.objItemFrameElement"] = "Inventory/",
-        ["UICharacterSelection_SkillWindow.labelBuy"] = "btnUpgrade/",
+        ["UICharacterSelection_SkillWindow.labelBuy"] = "panel/btnUpgrade/",
+        ["UICharacterSelection_SkillWindow.labelTitle"] = "panel/",
+        ["UICharacterSelection_SkillWindow.labelLevel"] = "panel/",
+        ["UICharacterSelection_SkillWindow.labelDescription"] = "panel/",
+        ["UICharacterSelection_SkillWindow.labelPrice"] = "panel/",
+        ["UICharacterSelection_SkillWindow.sprIco"] = "panel/",
+        ["UICharacterSelection_SkillWindow.btnUpgrade"] = "panel/",
+        ["UICharacterSelection_SkillWindow.btnClose"] = "panel/",
+        ["UICharacterSelection_SkillWindow.btnCloseBackGround"] = "panel/",
+        ["UICharacterSelection_SkillWindow.popup"] = "panel",
+        ["UICharacterSelection.anchorSkillTree"] = "Skills/",
+        ["UICharacterSelection.mainSkillAnchor"] = "Skills/",
+        ["UICharacterSelection.btnSkillUpgrade"] = "Skills/",
+        ["UICharacterSelection.labelSkillDescription"] = "Skills/",
+        ["UICharacterSelection.labelSkillPoints"] = "Skills/",
+        ["UICharacterSelection_CategorySwitcher.listElementsSkills"] = "Skills",
+        ["UICharacterSelection_CategorySwitcher.listElementsItems"] = "Inventory",
+        ["UICharacterSelection_CategorySwitcher.btnsDontChangeColor"] = "btnShopTab/btnShop",
+        ["UIShopNew_Boxes.btnItemBox"] = "objFrameBoxes/",
+        ["UIShopNew_Boxes.btnHeartBox"] = "objFrameBoxes/",
+        ["UIShopNew_Hearts.btnBuyOne"] = "objFrameHearts/",
+        ["UIShopNew_Hearts.btnBuyFive"] = "objFrameHearts/",
         ["UIShopNew_Boxes.btnDialogShowAds"] = "panelDialog/",
         ["UIShopNew_Boxes.btnDialogClose"] = "panelDialog/",
         ["UIShopNew_Boxes.btnDialogGetReward"] = "panelDialog/",
@@ -111,6 +134,15 @@ public static class Scene
         ["UIShopNew_Items.dialogTitle"] = "objFrameItems/panelDialog/",
         ["UIShopNew_Items.dialogPriceLabel"] = "objFrameItems/panelDialog/",
         ["UIShopNew_Items.dialogItemArt"] = "objFrameItems/panelDialog/",
+        ["UIMap.labelPrepare"] = "panelPrepare/",
+        ["UIAbilityButton.button"] = "container/",
+        ["UIRewards.rewardTV"] = "labelReward",
+        ["UILobby.labelTimer"] = "objTimerAnchor/",
+        ["UIMapTopLine.anchor"] = "topLine/",
+        ["UIMapTopLine.generatorCounter"] = "generators/",
+        ["UIMapCharacterStatus.deathProgress"] = "death/",
+        ["UILevelUp_Character.labelLevelNum"] = "level/",
+        ["UIAbilityButton.border"] = "container/",
     };
 
     // What a field's object needs beyond its own component.
@@ -127,7 +159,8 @@ public static class Scene
         ["UICharacterSelection.objPrefabSkillElement"] = g => { Prefab(g); g.name = "SkillFramePrefab"; Icon(g); },
         ["UICharacterSelection.objPrefabItemElement"] = g => { Prefab(g); Icon(g); },
         ["UICharacterSelection.objPrefabSkillLine"] = g => Prefab(g, "UI2DSprite"),
-        ["UICharacterSelection.objItemFrameElement"] = g => Add(g, "UICharacterSelection_InventoryElement"),
+        ["UICharacterSelection.objItemFrameElement"] = g => { Add(g, "UICharacterSelection_InventoryElement"); ItemAnchor(g.transform.parent.gameObject); },
+        ["UICharacterSelection.mainSkillAnchor"] = g => g.transform.localPosition = new Vector3(-400f, 0f, 0f),
         ["UICharacterSelection.wgtFrameSelection"] = g => Add(g, "UICharacterSelection_CharacterFrame", "GalvaroSimpleButton"),
         ["UICharacterSelection.anchorSkillTree"] = SkillTree,
         ["UICharacterSelection_CategorySwitcher.btnItems"] = Tab,
@@ -142,13 +175,57 @@ public static class Scene
         ["UILobby_CharAnimator.objAvatar"] = g => Add(g, "TweenScale", "TweenPosition"),
         ["UILobby_CharAnimator.labelPlayerName"] = g => Add(g, "TweenPosition", "TweenAlpha"),
         ["UILobby_CharAnimator.labelCharacterName"] = g => Add(g, "TweenPosition", "TweenAlpha"),
-        ["UIShopNew_Items.prefab"] = g => Prefab(g, "UIShopNew_ItemsItem"),
+        ["UILobby_ManiakAnimator.sprManiak"] = g => Add(g, "TweenColor", "TweenAlpha"),
+        ["UILobby.objTimerAnchor"] = g => Add(g, "TweenAlpha"),
+        ["UILobby.labelTimer"] = g => Add(g, "TweenScale"),
+        ["UIMap.panelPrepare"] = g => Add(g, "TweenAlpha"),
+        ["UIMap.panelMain"] = g => Add(g, "TweenAlpha", "UIPanel"),
+        ["LevelData.drop"] = g => Prefab(g),
+        ["LevelData.FollowPlayer"] = g => Add(g, "FollowPlayerController"),
+        ["Steps.prefab"] = g => Prefab(g, "SpriteRenderer"),
+        ["UIMapTopLine.labelStateLine"] = g => Add(g, "TweenAlpha"),
+        // The door's and chest's tweens wait for the game to play them.
+        ["DoorController.openTween"] = g => ((Behaviour)Get(g, "TweenRotation")).enabled = false,
+        ["ChestController.tween"] = g => ((Behaviour)Get(g, "TweenRotation")).enabled = false,
+        ["UIRewards.prefabRewardElement"] = g => Add(g, "UIRewards_Element", "TweenScale", "GalvaroSimpleButton"),
+        ["UIRewards.sprBackground"] = g => Add(g, "TweenScale"),
+        ["UIRewards.btnClose"] = g => Add(g, "TweenScale"),
+        ["UILevelUp.positioner"] = g => Add(g, "TweenScale"),
+        ["UILevelUp_Character.labelLevelNum"] = g => Add(g.transform.parent.gameObject, "TweenScale"),
+        ["UIMapBottomLine.sprSurvivalHeartbit"] = g => Add(g, "TweenScale"),
+        ["SimpleObjectPool.prefab"] = g => Add(g, "UILabel", "TweenPosition", "TweenAlpha"),
+        ["UIAbilityButton.button"] = g => Add(g, "BoxCollider"),
+        ["UISkillButton.button"] = g => Add(g, "BoxCollider"),
+        ["UIMapCharacterStatus.stateNormal"] = g => Add(g, "UIWidget"),
+        ["UIMapCharacterStatus.stateWounded"] = g => Add(g, "UIWidget"),
+        ["UIMapCharacterStatus.stateStunned"] = g => Add(g, "UIWidget"),
+        ["UIMapCharacterStatus.stateKilled"] = g => Add(g, "UIWidget"),
+        ["UIShopNew_Items.prefab"] = g => { Prefab(g, "UIShopNew_ItemsItem"); Call(g, "btnBuy", Get(g, "UIShopNew_ItemsItem"), "OnBuy"); },
+        ["UIShopNew_Items.panelDialog"] = g =>
+        {
+            g.SetActive(false);
+            var items = Get(g.transform.parent.parent.gameObject, "UIShopNew_Items");
+            Call(g, "btnAccept", items, "DialogAccept");
+            Call(g, "btnDecline", items, "DialogDecline");
+        },
+    };
+
+    // Fields the game fills while running (the match's characters, the drop a button leads to),
+    // and the test lobby's hunter controls, which have no animator: empty in the scene.
+    static readonly HashSet<string> Runtime = new HashSet<string>
+    {
+        "UILobby_CharAI.animator",
+        "Level.characterController", "Level.survivors", "Level.maniacs", "Level.toDestroy",
+        "CameraController.players", "CameraController.currentPlayer", "FollowPlayerController.target",
+        "SmoothFollow.target", "AnimationController.character", "GoToButton.dropView",
     };
 
     // What every object made for a field of that component type needs.
     static readonly Dictionary<string, string[]> Parts = new Dictionary<string, string[]>
     {
         ["UIShopNew_Folders"] = new[] { "GalvaroSimpleButton" },
+        ["UILevelUp_Character"] = new[] { "TweenScale" },
+        ["UISlider"] = new[] { "UI2DSprite" },
     };
 
     // Array and list fields get this many elements; the minimap has a colour per event.
@@ -181,9 +258,14 @@ public static class Scene
 
         foreach (var root in new[] { res, ui, map, sm })
             foreach (var c in root.GetComponentsInChildren<Component>(true).ToList()) Fill(c, 0);
+        LobbyBotControls(ui);
         foreach (var kv in Inspector) SetValue(kv.Key, kv.Value);
         foreach (var g in res.GetComponentsInChildren<Transform>(true).Concat(ui.GetComponentsInChildren<Transform>(true)).ToList())
             if (Has(g.gameObject, "GalvaroPopupAnimator") && Components(g.gameObject).Length == 2) g.gameObject.SetActive(false);
+
+        // Every renderer of a designed scene has its material.
+        foreach (var r in new[] { ui, map }.SelectMany(root => root.GetComponentsInChildren<Renderer>(true)))
+            if (r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null);
 
         res.SetActive(true);
         ui.SetActive(true);
@@ -204,7 +286,7 @@ public static class Scene
             var p = Child(prefabs, id, "PrefabObject");
             Set(p, "PrefabObject", "id", id);
             string[] parts;
-            if (PrefabParts.TryGetValue(id, out parts) || (ids.IndexOf(id) < config.GetProperty("Characters").GetArrayLength() && PrefabParts.TryGetValue("Character", out parts)))
+            if (PrefabParts.TryGetValue(id, out parts) || (ids.IndexOf(id) >= 0 && ids.IndexOf(id) < config.GetProperty("Characters").GetArrayLength() && PrefabParts.TryGetValue("Character", out parts)))
                 Add(p, parts);
         }
         // HighEnergyEffect plays the particles of its first child.
@@ -252,7 +334,8 @@ public static class Scene
             g.transform.localPosition = new Vector3(x, 0f, z);
             SetValue(Get(g, "SpawnPoint"), "type", Enum.Parse(Field(Get(g, "SpawnPoint").GetType(), "type").FieldType, type));
             Add(g, parts);
-            if (type == "Exit") g.tag = "Exit";
+            // An exit takes whoever comes within its spawn point's distance.
+            if (type == "Exit") { g.tag = "Exit"; SetValue(Get(g, "SpawnPoint"), "distance", 2f); }
         }
         for (int i = 0; i < 4; i++) Spawn("Survivor", -8f + 2f * i, -10f);
         Spawn("Maniac", 0f, 12f);
@@ -261,11 +344,26 @@ public static class Scene
         Spawn("Door", -18f, -15f, "DoorController", "BoxCollider");
         Spawn("Door", 18f, -15f, "DoorController", "BoxCollider");
         Spawn("Gate", 0f, -18f, "GateController", "BoxCollider", "Animator");
-        Spawn("Exit", 0f, -20f);
+        Spawn("Exit", 0f, -24f);
         Spawn("Gallows", -12f, 15f);
         Spawn("Gallows", 12f, 15f);
         map.SetActive(false);
         return map;
+    }
+
+    // The test lobby's role and level popups of each bot: one on each survivor slot, one on the hunter.
+    static void LobbyBotControls(GameObject ui)
+    {
+        var lobby = Get(ui.transform.Find("UILobbyAITest").gameObject, "UILobbyAITest");
+        var slots = ((Array)Field(lobby.GetType(), "playerSurvivals").GetValue(lobby)).Cast<Component>()
+            .Concat(new[] { (Component)Field(lobby.GetType(), "playerManiak").GetValue(lobby) });
+        foreach (var slot in slots)
+        {
+            var ai = Get(Child(slot.gameObject, "AI", "UILobby_CharAI"), "UILobby_CharAI");
+            if (slot.GetType().Name == "UILobby_CharAnimator") SetValue(ai, "animator", slot);
+            Fill(ai, 0);
+            foreach (var popup in new[] { "rolePopup", "levelPopup" }) Child(ai.transform.Find(popup).gameObject, "Label", "UILabel");
+        }
     }
 
     // The main menu's switched-off buttons sit in a group with a sibling Label and a Lock that
@@ -287,11 +385,40 @@ public static class Scene
         button.onClick.Add(new EventDelegate(() => ads.GetType().GetMethod(method).Invoke(ads, null)));
     }
 
-    // The parts of an item or skill icon that the character screen looks up by name.
+    // A button under parent whose click calls the method of target, as wired in the scene's
+    // inspector (kept by a copy of a prefab).
+    static void Call(GameObject parent, string name, Component target, string method)
+    {
+        var button = Child(parent, name, "UIButton");
+        Child(button, "Label", "UILabel");
+        var call = button.AddComponent<SceneCall>();
+        call.target = target;
+        call.method = method;
+    }
+
+    public class SceneCall : MonoBehaviour
+    {
+        public Component target;
+        public string method;
+
+        void OnClick() { target.GetType().GetMethod(method).Invoke(target, null); }
+    }
+
+    // The item slots' anchor, left of the inventory grid; the game adds the other two below it.
+    static void ItemAnchor(GameObject inventory)
+    {
+        var anchor = Child(inventory, "ItemAnchor", "UICharacterSelection_ItemAnchor");
+        anchor.transform.localPosition = new Vector3(-300f, 0f, 0f);
+        Fill(Get(anchor, "UICharacterSelection_ItemAnchor"), 1);
+    }
+
+    // The parts of an item or skill icon that the character screen looks up by name; a drag of
+    // the icon moves the whole element, and its collider is the icon's size.
     static void Icon(GameObject g)
     {
-        var ico = Child(g, "Ico", "UI2DSprite", "GalvaroSimpleButton", "UIDragObject", "Galvaro_SimpleDragObject", "GalvaroLongPress");
-        ico.GetComponent<UIDragObject>().target = ico.transform;
+        var ico = Child(g, "Ico", "UI2DSprite", "GalvaroSimpleButton", "UIDragObject", "Galvaro_SimpleDragObject", "GalvaroLongPress", "BoxCollider");
+        ico.GetComponent<UIDragObject>().target = g.transform;
+        ico.GetComponent<BoxCollider>().size = new Vector3(130f, 130f, 0f);
         foreach (var name in new[] { "Frame", "Upgrade", "Selected", "ProgressBar", "CounterBg", "BG" }) Child(g, name, "UI2DSprite");
         Child(g, "CounterLabel", "UILabel");
     }
@@ -345,18 +472,21 @@ public static class Scene
         bool admin = false;
         foreach (var f in SerializedFields(c.GetType()))
         {
-            // The fields under an admin header ("АДМИНСКИЕ КНОПКИ") are admin elements.
+            // The fields under an admin header ("АДМИНСКИЕ КНОПКИ") are admin elements, but for the
+            // switch that shows them.
             var header = f.CustomAttributes.FirstOrDefault(a => a.AttributeType == typeof(HeaderAttribute));
             if (header != null) admin = ((string)header.ConstructorArguments[0].Value).Contains("АДМИН");
             string key = f.DeclaringType.Name + "." + f.Name;
+            if (Runtime.Contains(key)) continue;
             var ft = f.FieldType;
             var value = f.GetValue(c);
             if (IsRef(ft))
             {
-                if (!(value is UnityEngine.Object o) || !o)
+                // A component made with new in a field initializer is no scene object (Unity reads it as null).
+                if (!(value is UnityEngine.Object o) || !o || (o is Component nc && nc.gameObject == null))
                 {
                     var made = Make(c, f.Name, key, ft, depth);
-                    if (admin) Add(made as GameObject ?? ((Component)made).gameObject, "HideAdminElements");
+                    if (admin && f.Name != "btnShowAdmin") Add(made as GameObject ?? ((Component)made).gameObject, "HideAdminElements");
                     f.SetValue(c, made);
                 }
             }
@@ -384,6 +514,8 @@ public static class Scene
                 if (ft.IsArray) { var a = Array.CreateInstance(el, l.Count); l.CopyTo(a, 0); f.SetValue(c, a); }
                 else f.SetValue(c, l);
             }
+            else if (value == null && ft == typeof(Material))
+                f.SetValue(c, new Material((Shader)null));
             else if (value == null && ft.IsClass && ft.IsSerializable && !ft.IsArray && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null)
                 f.SetValue(c, Activator.CreateInstance(ft));
         }
@@ -454,6 +586,8 @@ public static class Scene
 
     static int Count(string key)
     {
+        // A survivor has three item slots.
+        if (key == "UIItems.slots") return 3;
         return key == "UIMinimap.colors" ? Enum.GetValues(game.GetTypes().First(t => t.Name == "MinimapEvent")).Length : DefaultCount;
     }
 

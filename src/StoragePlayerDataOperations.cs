@@ -393,7 +393,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
 
     public static int GetCharLevel(int characterId)
     {
-        return 99;
+        return StoragePlayerData.inst.dictionaryCharacters[characterId].level;
     }
     static void SetCharLevel(int characterId, int count)
     {

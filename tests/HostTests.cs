@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using GameCore.Common;
+using GameCore.Common.AudioSystem;
+using GameCore.Data;
+using GameCore.UI.Shop;
 using UnityEngine;
 using Xunit;
 
@@ -31,11 +34,13 @@ public class HostTests : IDisposable
         server.Start();
     }
 
-    static string Text(string path) { return GameObject.Find("/UI Root/" + path).GetComponent<UILabel>().text; }
+    static string Text(string path) { return Host.Find("/UI Root/" + path).GetComponent<UILabel>().text; }
 
-    static bool Shown(string path) { return GameObject.Find("/UI Root/" + path) != null; }
+    static bool Shown(string path) { return Host.Find("/UI Root/" + path) != null; }
 
     static void Tap(string path) { Assert.True(Host.Tap("/UI Root/" + path), path + " is not on screen"); }
+
+    static void Drag(string path, string to) { Assert.True(Host.Drag("/UI Root/" + path, to.Contains("/") ? "/UI Root/" + to : to)); }
 
     [Fact]
     public void StartShowsTheMainMenuWithVersionGoldAndHearts()
@@ -179,5 +184,153 @@ public class HostTests : IDisposable
         Host.Wait(30f);
 
         Assert.Equal("Обновить", Text("Dialogs/popupWindow/btnMain/Label"));
+    }
+
+    [Fact]
+    public void SettingsSlidersAdminButtonsAndSwitchesWorkAndTheNextRunKeepsTheGold()
+    {
+        Host.Start();
+        Tap("UIMainMenu/settingsButton");
+        Drag("UISettings/sliderMusicBackground", "-50 0");
+        Tap("UISettings/closeSaveButton");
+        Host.Wait(0.5f);
+        Tap("UIMainMenu/settingsButton");
+        Drag("UISettings/sliderMusicEffects", "-50 0");
+        Tap("UISettings/closeButton");
+        Assert.Equal(0.25f, AudioManager.BackgroundVolume, 3);
+        Assert.Equal(0.75f, AudioManager.SoundsVolume, 3);
+        Host.Wait(0.5f);
+        Tap("UIMainMenu/settingsButton");
+        Tap("UISettings/btnAddHeartEnergy");
+        Assert.Equal("10", Text("UIMainMenu/labelHeartEnergy"));
+        Tap("UISettings/btnRemoveHeartEnergy");
+        Assert.Equal("0", Text("UIMainMenu/labelHeartEnergy"));
+        Tap("UISettings/btnControlBots");
+        Tap("UISettings/btnControlPlayerAI");
+        Assert.False(SettingsController.instance.bots);
+        Assert.True(SettingsController.instance.playerAI);
+        Tap("UISettings/btnLogs");
+        Host.Key(KeyCode.Escape);
+        Assert.False(Shown("UILogList"));
+        Tap("UISettings/btnAddGold");
+        Host.Start();
+        Assert.Equal("1050", Text("UIMainMenu/labelMoney"));
+    }
+
+    [Fact]
+    public void ManiacsAreListedAndSelectedAndStartNeedsAHeart()
+    {
+        Host.Start();
+        Tap("UIMainMenu/playManiacButton");
+        Assert.Equal("Мясник", Text("UICharacterSelection/Frames/wgtFrameSelection/labelName"));
+        Assert.False(Shown("UICharacterSelection/btnItemsTab"));
+        Tap("UICharacterSelection/Frames/wgtFrameSelection#1");
+        Assert.Equal("[8d8d8b]Доктор", Text("UICharacterSelection/labelTitleText"));
+        Assert.Equal("[EXP 0/500]", Text("UICharacterSelection/expValue"));
+        Assert.Equal("1", Text("UICharacterSelection/ratingManiac/rank"));
+        Tap("UICharacterSelection/Frames/wgtFrameSelection#5");
+        Assert.Equal("Персонаж вам пока недоступен", Text("TooltipManager/anchor/bubble_text"));
+        StoragePlayerData.inst.heartEnergy = 0;
+        Tap("UICharacterSelection/btnStartGame");
+        Host.Wait(0.5f);
+        Assert.Equal("Нет жизней", Text("Dialogs/popupWindow/title"));
+        Assert.DoesNotContain("жизни: .", Text("Dialogs/popupWindow/text"));
+        Tap("Dialogs/popupWindow/btnMain");
+        Assert.True(Shown("UIShopNew/objFrameHearts"));
+        Host.Wait(0.5f);
+        Host.Key(KeyCode.Escape);
+        StoragePlayerData.inst.heartEnergy = 1;
+        Tap("UICharacterSelection/btnStartGame");
+        Assert.Equal(StateMachine.GameState.Lobby, StateMachine.State);
+    }
+
+    [Fact]
+    public void SkillsAreUpgradedAndItemsDescribedAndBothDraggedIntoSlots()
+    {
+        const string skill = "UICharacterSelection/Skills/anchorSkillTree/0/Skill2/SkillFramePrefab/Ico";
+        const string inv = "UICharacterSelection/Inventory/", ico = "/objPrefabItemElement/Ico";
+        Host.Start();
+        StoragePlayerDataOperations.AddInventoryItem("FirstAid1", 1f);
+        Tap("UIMainMenu/playSurvivorButton");
+        Assert.True(Host.Hold("/UI Root/" + inv + "InventoryElement_0" + ico, 0.5f));
+        Assert.Equal(CharactersStorage.Items["FirstAid1"].title, Text("TooltipManager/itemDescriptionWidget/labelItemName"));
+        Host.Release();
+        Drag(inv + "InventoryElement_0" + ico, inv + "ItemAnchor_1");
+        Assert.Equal("FirstAid1", StoragePlayerDataOperations.GetItemAnchor(0, 1));
+        Drag(inv + "ItemAnchor_1" + ico, inv + "InventoryElement_5");
+        Assert.Equal("FirstAid1", StoragePlayerDataOperations.GetInventoryItem_Id(5));
+
+        Tap("UICharacterSelection/btnSkillsTab/btnSkills");
+        Tap(skill);
+        Tap("UICharacterSelection/Skills/btnSkillUpgrade");
+        Host.Wait(0.5f);
+        Tap("UICharacterSelection/panel/btnUpgrade");
+        Assert.Equal(1, StoragePlayerDataOperations.GetSkillLevel(0, 2));
+        Drag(skill, "UICharacterSelection/Skills/SkillAnchor_0");
+        Assert.Equal(2, StoragePlayerDataOperations.GetSkillAnchor(0, 0));
+        Drag(skill, "UICharacterSelection/Skills/mainSkillAnchor");
+        Assert.Equal("Ячейка откроется на 5 уровне", Text("TooltipManager/anchor/bubble_text"));
+    }
+
+    [Fact]
+    public void GoldBuysHeartsItemsAndLevelsAndTooLittleIsRefused()
+    {
+        Host.Start();
+        Tap("UIMainMenu/btnGoToShop");
+        Tap("UIShopNew/folderHearts");
+        Tap("UIShopNew/objFrameHearts/btnBuyOne");
+        Assert.Equal("6", Text("UIShopNew/labelHeartEnergy"));
+        Tap("UIShopNew/objFrameHearts/btnBuyFive");
+        Assert.Equal("Недостаточно золота", Text("Dialogs/popupWindow/title"));
+        Assert.Equal(6, StoragePlayerData.inst.heartEnergy);
+        Tap("UIShopNew/folderItems");
+        Tap("UIShopNew/objFrameItems/listContainer/prefab#4/btnBuy");
+        StoragePlayerData.inst.gold = 130;
+        Tap("UIShopNew/objFrameItems/panelDialog/btnAccept");
+        Assert.Equal("ToolBox2", StoragePlayerDataOperations.GetInventoryItem_Id(0));
+        Tap("UIShopNew/folderSkills");
+        Tap("UIShopNew/objFrameSkills/scrollAnchor/objSkillPrefab#1/btnBuy");
+        Assert.Equal("2", Text("UILevelUp/characterSurvival/level/labelLevelNum"));
+        Assert.Equal(0, StoragePlayerData.inst.gold);
+    }
+
+    [Fact]
+    public void BoxesRewardAfterTheAdThenCoolDownAndBackClosesTheirDialog()
+    {
+        StartServer(0);
+        Host.Start();
+        for (int i = 0; i < 100 && HeartEnergyRegeneration.GetLastTimeStampReal() < 1000; i++) Host.Wait(0.1f);
+        Tap("UIMainMenu/btnGoToShop");
+        Tap("UIShopNew/folderBoxes");
+        Tap("UIShopNew/objFrameBoxes/btnItemBox");
+        Host.Wait(0.5f);
+        Host.Key(KeyCode.Escape);
+        Assert.False(Shown("UIShopNew/panelDialog"));
+        Tap("UIShopNew/objFrameBoxes/btnItemBox");
+        Host.Wait(0.5f);
+        // The first ad ever is the bundled video, then the game's own card.
+        Tap("UIShopNew/panelDialog/btnDialogShowAds");
+        Host.Wait(4f);
+        Tap("AdsController/cardHeroesAd/btnClose");
+        Tap("UIShopNew/panelDialog/btnDialogGetReward");
+        Assert.False(string.IsNullOrEmpty(StoragePlayerDataOperations.GetInventoryItem_Id(0)));
+        Assert.Equal("60м 00с", Text("UIShopNew/objFrameBoxes/btnItemBox/Label"));
+        Host.Wait(0.5f);
+        Tap("UIShopNew/objFrameBoxes/btnHeartBox");
+        Host.Wait(0.5f);
+        Tap("UIShopNew/panelDialog/btnDialogShowAds");
+        Tap("UIShopNew/panelDialog/btnDialogGetReward");
+        Assert.Equal(6, StoragePlayerData.inst.heartEnergy);
+    }
+
+    [Fact]
+    public void AGoldPackIsNotPaidByTheBillingStandIn()
+    {
+        Host.Start();
+        UIShopNew_Gold.listOfProducts.Add(new UIShopNew_Gold.ProductDataShop(MiniJSON.JSONObject.Parse(@"{""id"":""gold500"",""gold"":""500""}")));
+        Tap("UIMainMenu/btnGoToShop");
+        Assert.Equal("500 золота", Text("UIShopNew/objFrameGold/elements0/titleLabel"));
+        Tap("UIShopNew/objFrameGold/elements0/btnBuy");
+        Assert.Equal(50, StoragePlayerData.inst.gold);
     }
 }

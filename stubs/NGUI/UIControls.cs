@@ -48,6 +48,12 @@ public class UIPopupList : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mSelectedItem;
 
+	// A tap opens the list and picks an item; here it picks the item after the current one.
+	void OnClick()
+	{
+		if (enabled && items.Count > 0) value = items[(items.IndexOf(mSelectedItem) + 1) % items.Count];
+	}
+
 	public string value
 	{
 		get { return mSelectedItem; }
@@ -81,7 +87,15 @@ public class UIProgressBar : MonoBehaviour
 	public void ForceUpdate() { }
 }
 
-public class UISlider : UIProgressBar { }
+public class UISlider : UIProgressBar
+{
+	// A drag along the bar moves the value by the drag's share of the bar's length (its widget's width).
+	void OnDrag(Vector2 delta)
+	{
+		UIWidget bar = GetComponent<UIWidget>();
+		if (enabled && bar != null) value += delta.x / bar.width;
+	}
+}
 
 public class UIScrollView : MonoBehaviour
 {

@@ -79,11 +79,18 @@ namespace GameCore.Common
         }
 
         /// <summary>
-        /// The back key, once no ad, tooltip, dialog or level-up is open: goes to the handler of
-        /// the screen on show. In a match it does nothing; the exit button leaves the match.
+        /// The back key, once no ad, tooltip, dialog or level-up is open: closes the log list (over
+        /// the settings) like its back button, else goes to the handler of the screen on show. In a
+        /// match it does nothing; the exit button leaves the match.
         /// </summary>
         public static void BackButtonAction()
         {
+            var logList = GameCore.UI.UILogList.instance;
+            if (logList != null && logList.gameObject.activeSelf)
+            {
+                logList.gameObject.SetActive(false);
+                return;
+            }
             switch (State)
             {
                 case GameState.MainMenu:

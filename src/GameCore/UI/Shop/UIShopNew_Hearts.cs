@@ -40,7 +40,7 @@ namespace GameCore.UI.Shop
 
         void InitButton(Galvaro.Tools.GalvaroSimpleButton btn, int price, int hearts)
         {
-            btn.GetComponentInChildren<UILabel>().text = "" + price;
+            btn.GetComponentInChildren<UILabel>(true).text = "" + price;
             btn.onClick.Clear();
             EventDelegate.Add(btn.onClick, delegate ()
             {
