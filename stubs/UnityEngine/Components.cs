@@ -164,7 +164,12 @@ namespace UnityEngine
     {
         public float stepOffset = 0.3f;
 
-        public void Move(Vector3 motion) { transform.position += motion; }
+        // The only solid is the floor, the plane y = 0 that the A* grid lies on: a move stops on it.
+        public void Move(Vector3 motion)
+        {
+            var p = transform.position + motion;
+            transform.position = new Vector3(p.x, Mathf.Max(p.y, 0f), p.z);
+        }
     }
 
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }

@@ -1,0 +1,278 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameCore.Common;
+using GameCore.Common.Game.Controller.AI;
+using GameCore.Data;
+using GameCore.Server.Game;
+using GameCore.UI.Map.Abilities;
+using UnityEngine;
+using Xunit;
+
+// The host's first start takes the game's statics as a new process has them, so it comes before
+// any test touches them.
+static class FirstStart
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Run()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "first-start"));
+        Host.Start();
+    }
+}
+
+// The match through the host's map: the lobby, a match as a survivor and as the maniac with
+// four bots, and the ends of a match with their rewards.
+public class MatchTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "match-tests");
+
+    public MatchTests()
+    {
+        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:5092/");
+        PlayerPrefs.Reload();
+    }
+
+    public void Dispose()
+    {
+        Scene.Inspector["ActionManager.isReleaseVersion"] = false;
+        Scene.Inspector["LevelData.deathTime"] = 60f;
+    }
+
+    static string Text(string path) { return GameObject.Find("/UI Root/" + path).GetComponent<UILabel>().text; }
+
+    static void Tap(string path) { Assert.True(Host.Tap("/UI Root/" + path), path + " is not on screen"); }
+
+    static PlayerObject Me { get { return PlayerObject.ourPlayerObject; } }
+
+    // From the main menu through character selection to the lobby.
+    static void ToLobby(bool maniac)
+    {
+        Host.Wait(1f);
+        Tap(maniac ? "UIMainMenu/playManiacButton" : "UIMainMenu/playSurvivorButton");
+        Tap("UICharacterSelection/btnStartGame");
+        Host.Wait(0.5f);
+    }
+
+    static void StartMatch(bool maniac)
+    {
+        Host.Start();
+        ToLobby(maniac);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(3f);
+    }
+
+    // Holds the stick toward the point until the player is that close (up on the stick is -y).
+    static void WalkTo(Point target, float within)
+    {
+        for (int i = 0; i < 600 && Me.state.position.value.Distance(target) > within; i++)
+        {
+            var d = (target - Me.state.position.value).SetLength(1f);
+            Host.Stick(d.x, -d.y);
+            Host.Step();
+        }
+        Host.Stick(0f, 0f);
+        Host.Wait(0.3f);
+    }
+
+    // The maniac bot held still, as a grenade's flash does, so that it interrupts no survivor's work.
+    static void StunManiac()
+    {
+        GameCore.Common.Game.Effects.EffectProcessor.ApplyEffect(GameLogic.maniacs.Single(), new GameCore.Common.Game.Effects.StunEffect(), 300f);
+    }
+
+    // The ability's button over its target, as show lists it ("UIAbilityButton#n").
+    static void TapAbility(string id)
+    {
+        var buttons = GameObject.Find("/UI Root/UIMap/anchor").GetComponentsInChildren<UIAbilityButton>().ToList();
+        int n = buttons.FindIndex(b => b.ability.ability.id == id && b.button.gameObject.activeInHierarchy);
+        Assert.True(n >= 0, id + " is not on screen");
+        Tap("UIMap/anchor/UIAbilityButton" + (n == 0 ? "" : "#" + n) + "/container/button");
+    }
+
+    [Fact]
+    public void TestLobbyFillsAtOnceSetsBotsAndStartsTheMatch()
+    {
+        Host.Start();
+        ToLobby(false);
+        Assert.Equal("Игроков в очереди: 5 из 5", Text("UILobbyAITest/labelCounter"));
+        Assert.Equal("1", Text("UILobbyAITest/playerManiak/AI/levelPopup/Label"));
+
+        Tap("UILobbyAITest/playerManiak/AI/levelPopup");
+        Tap("UILobbyAITest/playerManiak/AI/rolePopup");
+        string role = Text("UILobbyAITest/playerManiak/AI/rolePopup/Label");
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(1f);
+
+        Assert.Equal(StateMachine.GameState.Game, StateMachine.State);
+        Assert.Equal(5, GameLogic.players.Count);
+        var maniac = GameLogic.maniacs.Single();
+        Assert.Equal(2, maniac.state.aiLevel);
+        Assert.Equal(role, maniac.state.aiRole.ToString());
+        Assert.NotNull(Level.instance.characters[maniac].GetComponent<AIController>());
+        Assert.Equal(4, GameLogic.players.Count(p => p.state.ai));
+    }
+
+    [Fact]
+    public void TestLobbyBackReturnsToCharacterSelection()
+    {
+        Host.Start();
+        ToLobby(true);
+        Tap("UILobbyAITest/BtnBack");
+        Assert.Equal(StateMachine.GameState.CharacterSelection, StateMachine.State);
+    }
+
+    [Fact]
+    public void ReleaseLobbyJoinsPlayersOnTimersAndTheCountdownStarts()
+    {
+        Scene.Inspector["ActionManager.isReleaseVersion"] = true;
+        Host.Start();
+        ToLobby(true);
+        Assert.Equal(StateMachine.GameState.Lobby, StateMachine.State);
+        Assert.Null(GameObject.Find("/UI Root/UILobby/BtnBack"));
+
+        Host.Wait(40f);
+
+        Assert.Equal(StateMachine.GameState.Game, StateMachine.State);
+        Assert.Equal(Role.Maniac, Me.state.role);
+    }
+
+    [Fact]
+    public void SurvivorMovesRepairsUnlocksAChestAndCollectsItsDrop()
+    {
+        StartMatch(false);
+        StunManiac();
+        Assert.Equal("4", Text("UIMap/generators/generatorCounter"));
+        Assert.Equal(3, GameObject.Find("/UI Root/UIMap/Items").GetComponentsInChildren<UIItemButton>().Length);
+
+        var generator = GameLogic.generators.OrderBy(g => g.Distance(Me)).First();
+        WalkTo(generator.GetPosition(), 1.5f);
+        TapAbility("Repair");
+        Host.Wait(2f);
+        Assert.True(generator.repairProgress.value > 0f);
+
+        var chest = GameLogic.chests.Where(c => !c.opened).OrderBy(c => c.Distance(Me)).First();
+        WalkTo(chest.GetPosition(), 1.5f);
+        TapAbility("Unlock");
+        for (int i = 0; i < 300 && !chest.opened; i++) Host.Step();
+        Assert.True(chest.opened);
+        Host.Wait(1f);
+        var drop = GameLogic.drops.OrderBy(d => d.Distance(Me)).First();
+        int gold = StoragePlayerData.inst.gold;
+        WalkTo(drop.GetPosition(), 0.5f);
+        Host.Wait(1f);
+        Assert.True(drop.collected);
+        Assert.True(StoragePlayerData.inst.gold > gold || drop.goldCount == 0);
+    }
+
+    [Fact]
+    public void SurvivorOpensTheGateOncePoweredEscapesAndLevelsUp()
+    {
+        Host.Start();
+        StoragePlayerData.inst.dictionaryCharacters[0].exp = 450;
+        ToLobby(false);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(3f);
+        StunManiac();
+        Tap("UIMap/btnFinishForce");
+        Host.Wait(0.5f);
+        Assert.True(GameLogic.powerOn.value);
+
+        var gate = GameLogic.gates.Single();
+        WalkTo(gate.GetPosition(), 2f);
+        TapAbility("OpenDoor");
+        Host.Wait(11f);
+        Assert.True(gate.opened.value);
+        WalkTo(GameLogic.exits.Single().GetPosition(), 1f);
+        Host.Wait(3f);
+
+        Assert.Equal("Вы спаслись!", Text("UIRewards/labelTitle"));
+        int reward = int.Parse(Text("UIRewards/labelReward"));
+        Assert.True(reward >= 300);
+        Tap("UIRewards/btnClose");
+        Assert.True(GameObject.Find("/UI Root/UILevelUp") != null);
+        Assert.Equal("2", Text("UILevelUp/characterSurvival/level/labelLevelNum"));
+        Assert.Equal(StateMachine.GameState.CharacterSelection, StateMachine.State);
+        var saved = StoragePlayerData.inst.dictionaryCharacters[0];
+        Assert.Equal(2, saved.level);
+        Host.Start();
+        Assert.Equal(2, StoragePlayerData.inst.dictionaryCharacters[0].level);
+    }
+
+    [Fact]
+    public void LocalSurvivorDiesOnTheGallowsAndLoses()
+    {
+        Scene.Inspector["LevelData.deathTime"] = 2f;
+        StartMatch(false);
+        ActionManager.Do(Me, ActionManager.PlayerAction.SetState, PlayerState.Hanged);
+        Host.Wait(6f);
+
+        Assert.Equal("Вас убили", Text("UIRewards/labelTitle"));
+        Assert.Equal("Далее", Text("UIRewards/btnClose/Label"));
+        Assert.Equal("4", Text("UIMainMenu/labelHeartEnergy"));
+    }
+
+    [Fact]
+    public void ManiacWinsWhenEverySurvivorDies()
+    {
+        Scene.Inspector["LevelData.deathTime"] = 2f;
+        StartMatch(true);
+        foreach (var s in GameLogic.survivors) ActionManager.Do(s, ActionManager.PlayerAction.SetState, PlayerState.Hanged);
+        Host.Wait(6f);
+
+        Assert.Equal("Вы убили всех!", Text("UIRewards/labelTitle"));
+        Assert.True(StoragePlayerData.inst.dictionaryCharacters[100].rankPoints > 0);
+    }
+
+    [Fact]
+    public void ManiacBreaksADoorAndItsSkillsShowButtons()
+    {
+        Host.Start();
+        var data = StoragePlayerData.inst.dictionaryCharacters[100];
+        data.level = 15;
+        data.skillSlots = new[] { 0, 6, 7 };
+        data.skillLevels[0] = data.skillLevels[6] = data.skillLevels[7] = 1;
+        ToLobby(true);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(3f);
+        var skills = GameObject.Find("/UI Root/UIMap/Skills").GetComponentsInChildren<UISkillButton>();
+        Assert.Equal(new[] { "ThrowKnife", "Chainsaw" }, skills.Where(b => b.ability != null).Select(b => b.ability.ability.id));
+
+        var door = GameLogic.doors.OrderBy(d => d.Distance(Me)).First();
+        WalkTo(door.GetPosition(), 1.5f);
+        TapAbility("BreakDoor");
+        Host.Wait(3f);
+        Assert.True(door.hp.value < 1f);
+    }
+
+    [Fact]
+    public void ExitButtonLeavesWithoutRewards()
+    {
+        StartMatch(false);
+        Tap("UIMap/btnExit");
+        Host.Wait(1f);
+
+        Assert.Equal(StateMachine.GameState.MainMenu, StateMachine.State);
+        Assert.Null(GameObject.Find("/UI Root/UIRewards"));
+        Assert.Equal("4", Text("UIMainMenu/labelHeartEnergy"));
+    }
+
+    [Fact]
+    public void WithPlayerAIABotPlaysTheLocalSurvivor()
+    {
+        Host.Start();
+        Host.Wait(1f);
+        Tap("UIMainMenu/settingsButton");
+        Tap("UISettings/btnControlPlayerAI");
+        Host.Key(KeyCode.Escape);
+        ToLobby(false);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(3f);
+        Assert.NotNull(Level.instance.characterController.GetComponent<AIController>());
+        var start = Me.state.position.value;
+        Host.Wait(5f);
+        Assert.NotEqual(start, Me.state.position.value);
+    }
+}
