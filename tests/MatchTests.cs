@@ -9,18 +9,6 @@ using GameCore.UI.Map.Abilities;
 using UnityEngine;
 using Xunit;
 
-// The host's first start takes the game's statics as a new process has them, so it comes before
-// any test touches them.
-static class FirstStart
-{
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void Run()
-    {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "first-start"));
-        Host.Start();
-    }
-}
-
 // The match through the host's map: the lobby, a match as a survivor and as the maniac with
 // four bots, and the ends of a match with their rewards.
 public class MatchTests : IDisposable
@@ -45,6 +33,15 @@ public class MatchTests : IDisposable
 
     static void Tap(string path) { Assert.True(Host.Tap("/UI Root/" + path), path + " is not on screen"); }
 
+    // A fresh start with the random numbers of the bots, the match and the paths seeded, so that
+    // each run plays the same match.
+    static void Start()
+    {
+        Host.Start();
+        UnityEngine.Random.InitState(1);
+        typeof(GameRandom).GetField("random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameLogic.random, new System.Random(1));
+    }
+
     static PlayerObject Me { get { return PlayerObject.ourPlayerObject; } }
 
     // From the main menu through character selection to the lobby.
@@ -58,7 +55,7 @@ public class MatchTests : IDisposable
 
     static void StartMatch(bool maniac)
     {
-        Host.Start();
+        Start();
         ToLobby(maniac);
         Tap("UILobbyAITest/BtnStart");
         Host.Wait(3f);
@@ -95,7 +92,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void TestLobbyFillsAtOnceSetsBotsAndStartsTheMatch()
     {
-        Host.Start();
+        Start();
         ToLobby(false);
         Assert.Equal("Игроков в очереди: 5 из 5", Text("UILobbyAITest/labelCounter"));
         Assert.Equal("1", Text("UILobbyAITest/playerManiak/AI/levelPopup/Label"));
@@ -118,7 +115,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void TestLobbyBackReturnsToCharacterSelection()
     {
-        Host.Start();
+        Start();
         ToLobby(true);
         Tap("UILobbyAITest/BtnBack");
         Assert.Equal(StateMachine.GameState.CharacterSelection, StateMachine.State);
@@ -128,7 +125,7 @@ public class MatchTests : IDisposable
     public void ReleaseLobbyJoinsPlayersOnTimersAndTheCountdownStarts()
     {
         Scene.Inspector["ActionManager.isReleaseVersion"] = true;
-        Host.Start();
+        Start();
         ToLobby(true);
         Assert.Equal(StateMachine.GameState.Lobby, StateMachine.State);
         Assert.Null(GameObject.Find("/UI Root/UILobby/BtnBack"));
@@ -155,12 +152,12 @@ public class MatchTests : IDisposable
 
         var chest = GameLogic.chests.Where(c => !c.opened).OrderBy(c => c.Distance(Me)).First();
         WalkTo(chest.GetPosition(), 1.5f);
+        int gold = StoragePlayerData.inst.gold;
         TapAbility("Unlock");
         for (int i = 0; i < 300 && !chest.opened; i++) Host.Step();
         Assert.True(chest.opened);
         Host.Wait(1f);
         var drop = GameLogic.drops.OrderBy(d => d.Distance(Me)).First();
-        int gold = StoragePlayerData.inst.gold;
         WalkTo(drop.GetPosition(), 0.5f);
         Host.Wait(1f);
         Assert.True(drop.collected);
@@ -170,7 +167,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void SurvivorOpensTheGateOncePoweredEscapesAndLevelsUp()
     {
-        Host.Start();
+        Start();
         StoragePlayerData.inst.dictionaryCharacters[0].exp = 450;
         ToLobby(false);
         Tap("UILobbyAITest/BtnStart");
@@ -197,7 +194,7 @@ public class MatchTests : IDisposable
         Assert.Equal(StateMachine.GameState.CharacterSelection, StateMachine.State);
         var saved = StoragePlayerData.inst.dictionaryCharacters[0];
         Assert.Equal(2, saved.level);
-        Host.Start();
+        Start();
         Assert.Equal(2, StoragePlayerData.inst.dictionaryCharacters[0].level);
     }
 
@@ -229,7 +226,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void ManiacBreaksADoorAndItsSkillsShowButtons()
     {
-        Host.Start();
+        Start();
         var data = StoragePlayerData.inst.dictionaryCharacters[100];
         data.level = 15;
         data.skillSlots = new[] { 0, 6, 7 };
@@ -262,7 +259,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void WithPlayerAIABotPlaysTheLocalSurvivor()
     {
-        Host.Start();
+        Start();
         Host.Wait(1f);
         Tap("UIMainMenu/settingsButton");
         Tap("UISettings/btnControlPlayerAI");
