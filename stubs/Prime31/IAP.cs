@@ -17,8 +17,6 @@ namespace Prime31
     public static class IAPModule_v02
     {
         public static bool purchasesAllowed;
-        public static event Action<string> purchaseSucceededEvent;
-        public static event Action<string> purchaseFailedEvent;
 
         public static void RequestProductData(string[] productIds, Action<List<IAPProduct>> completion)
         {
@@ -29,13 +27,7 @@ namespace Prime31
 
         public static void PurchaseProduct(string productId, string developerPayload = "")
         {
-            if (!purchasesAllowed)
-            {
-                Debug.Log("Purchase of " + productId + " failed: not paid");
-                if (purchaseFailedEvent != null) purchaseFailedEvent(productId);
-                return;
-            }
-            if (purchaseSucceededEvent != null) purchaseSucceededEvent(productId);
+            Debug.Log("Purchase of " + productId + (purchasesAllowed ? " paid" : " failed: not paid"));
         }
     }
 }
