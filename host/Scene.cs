@@ -143,6 +143,9 @@ public static class Scene
         ["UIMapCharacterStatus.deathProgress"] = "death/",
         ["UILevelUp_Character.labelLevelNum"] = "level/",
         ["UIAbilityButton.border"] = "container/",
+        // An item's count and charge sit on its button, and go with it when the slot empties.
+        ["UIItemButton.amount"] = "button/",
+        ["UIItemButton.progressBar"] = "button/",
     };
 
     // What a field's object needs beyond its own component.

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameCore.Common;
+using GameCore.Common.Game.Effects;
 using GameCore.Common.Game.Controller.AI;
 using GameCore.Data;
 using GameCore.Server.Game;
@@ -44,19 +45,23 @@ public class MatchTests : IDisposable
 
     static PlayerObject Me { get { return PlayerObject.ourPlayerObject; } }
 
-    // From the main menu through character selection to the lobby.
-    static void ToLobby(bool maniac)
+    // From the main menu through character selection (these items dragged from the inventory into
+    // the item slots) to the lobby.
+    static void ToLobby(bool maniac, params string[] items)
     {
         Host.Wait(1f);
+        foreach (var item in items) StoragePlayerDataOperations.AddInventoryItem(item, 1f);
         Tap(maniac ? "UIMainMenu/playManiacButton" : "UIMainMenu/playSurvivorButton");
+        for (int i = 0; i < items.Length; i++)
+            Assert.True(Host.Drag("/UI Root/UICharacterSelection/Inventory/InventoryElement_" + i + "/objPrefabItemElement/Ico", "/UI Root/UICharacterSelection/Inventory/ItemAnchor_" + i));
         Tap("UICharacterSelection/btnStartGame");
         Host.Wait(0.5f);
     }
 
-    static void StartMatch(bool maniac)
+    static void StartMatch(bool maniac, params string[] items)
     {
         Start();
-        ToLobby(maniac);
+        ToLobby(maniac, items);
         Tap("UILobbyAITest/BtnStart");
         Host.Wait(3f);
     }
@@ -88,6 +93,43 @@ public class MatchTests : IDisposable
         Assert.True(n >= 0, id + " is not on screen");
         Tap("UIMap/anchor/UIAbilityButton" + (n == 0 ? "" : "#" + n) + "/container/button");
     }
+
+    // A maniac's match with the skills Destruct, Madness (chainsaw) and FavoriteCleaver (knife).
+    static void StartManiacWithSkills()
+    {
+        Start();
+        var data = StoragePlayerData.inst.dictionaryCharacters[100];
+        data.level = 15;
+        data.skillSlots = new[] { 0, 6, 7 };
+        data.skillLevels[0] = data.skillLevels[6] = data.skillLevels[7] = 1;
+        ToLobby(true);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(3f);
+    }
+
+    // A bot stopped where it stands; another survivor, held, in that state.
+    static PlayerObject Hold(PlayerObject player)
+    {
+        Level.instance.characters[player].GetComponent<AIController>().enabled = false;
+        ActionManager.Do(player, ActionManager.PlayerAction.Move, new Point(0f, 0f));
+        return player;
+    }
+
+    static PlayerObject Other(PlayerState state)
+    {
+        var other = Hold(GameLogic.survivors.First(s => s != Me));
+        ActionManager.Do(other, ActionManager.PlayerAction.SetState, state);
+        return other;
+    }
+
+    // Runs the game until done, for at most that long.
+    static void WaitFor(Func<bool> done, float seconds)
+    {
+        for (int i = (int)(seconds / Host.Frame); i > 0 && !done(); i--) Host.Step();
+        Assert.True(done());
+    }
+
+    static void TapItem(int slot) { Tap("UIMap/Items/slots" + slot + "/UIItemButton/button"); }
 
     [Fact]
     public void TestLobbyFillsAtOnceSetsBotsAndStartsTheMatch()
@@ -226,14 +268,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void ManiacBreaksADoorAndItsSkillsShowButtons()
     {
-        Start();
-        var data = StoragePlayerData.inst.dictionaryCharacters[100];
-        data.level = 15;
-        data.skillSlots = new[] { 0, 6, 7 };
-        data.skillLevels[0] = data.skillLevels[6] = data.skillLevels[7] = 1;
-        ToLobby(true);
-        Tap("UILobbyAITest/BtnStart");
-        Host.Wait(3f);
+        StartManiacWithSkills();
         var skills = GameObject.Find("/UI Root/UIMap/Skills").GetComponentsInChildren<UISkillButton>();
         Assert.Equal(new[] { "ThrowKnife", "Chainsaw" }, skills.Where(b => b.ability != null).Select(b => b.ability.ability.id));
 
@@ -242,6 +277,109 @@ public class MatchTests : IDisposable
         TapAbility("BreakDoor");
         Host.Wait(3f);
         Assert.True(door.hp.value < 1f);
+    }
+
+    [Fact]
+    public void SurvivorHealsAWoundedSurvivorAndFreesAHangedOne()
+    {
+        StartMatch(false);
+        StunManiac();
+        var other = Other(PlayerState.Wounded);
+        WalkTo(other.GetPosition(), 1.5f);
+        TapAbility("Heal");
+        WaitFor(() => other.CheckState(PlayerState.Normal), 20f);
+        ActionManager.Do(other, ActionManager.PlayerAction.SetState, PlayerState.Hanged);
+        Host.Wait(0.5f);
+        TapAbility("Free");
+        WaitFor(() => other.CheckState(PlayerState.Wounded), 10f);
+    }
+
+    [Fact]
+    public void ManiacHitsASurvivorDownAndCarriesItToTheGallows()
+    {
+        StartMatch(true);
+        var other = Other(PlayerState.Normal);
+        var states = new System.Collections.Generic.List<PlayerState>();
+        other.state.state.ListenUpdates(states.Add);
+        WalkTo(other.GetPosition(), 1.5f);
+        WaitFor(() => other.CheckState(PlayerState.Stunned), 5f);
+        Host.Wait(0.5f);
+        TapAbility("Teleport");
+        WaitFor(() => other.CheckState(PlayerState.Hanged), 6f);
+        Assert.Equal(new[] { PlayerState.Adrenaline, PlayerState.Wounded, PlayerState.Stunned, PlayerState.Hanged }, states);
+    }
+
+    [Fact]
+    public void ManiacThrowsAKnifeAndHitsWithTheChainsaw()
+    {
+        StartManiacWithSkills();
+        var other = Other(PlayerState.Normal);
+        // The knife's autocast off while walking up (a move cancels a throw), then on; its roll made sure.
+        Tap("UIMap/Skills/slots0/UISkillButton/button");
+        WalkTo(other.GetPosition(), 8f);
+        Assert.False(other.HasEffect<PoisonKnifeEffect>());
+        Me.GetAbility<GameCore.Common.Game.Abilities.ThrowKnife>().chance = 1f;
+        Tap("UIMap/Skills/slots0/UISkillButton/button");
+        Host.Wait(2f);
+        Assert.True(other.HasEffect<PoisonKnifeEffect>());
+        Tap("UIMap/Skills/slots1/UISkillButton/button");
+        Host.Wait(1.5f);
+        Assert.True(Me.HasEffect<ChainsawEffect>());
+        WalkTo(other.GetPosition(), 1.5f);
+        WaitFor(() => other.CheckState(PlayerState.Stunned), 2f);
+    }
+
+    [Fact]
+    public void ManiacBreaksAPartlyRepairedGeneratorAndDestroysARepairedOne()
+    {
+        StartManiacWithSkills();
+        var near = GameLogic.generators.OrderBy(g => g.Distance(Me)).ToList();
+        near[0].repairProgress.value = 0.5f;
+        near[1].repairProgress.value = 1f;
+        Host.Wait(0.5f);
+        Assert.Equal("3", Text("UIMap/generators/generatorCounter"));
+        WalkTo(near[0].GetPosition(), 1.5f);
+        TapAbility("BreakGenerator");
+        WaitFor(() => near[0].repairProgress.value <= 0f, 5f);
+        WalkTo(near[1].GetPosition(), 1.5f);
+        TapAbility("DestroyGenerator");
+        WaitFor(() => !near[1].repaired.value, 12f);
+        Assert.Equal("4", Text("UIMap/generators/generatorCounter"));
+    }
+
+    [Fact]
+    public void SurvivorReadsAMapThrowsAGrenadeAndDrinksAnEnergyDrink()
+    {
+        StartMatch(false, "Map1", "Grenade1", "EnergyDrink1");
+        TapItem(0);
+        Assert.True(Me.HasEffect<MapEffect>());
+        var maniac = Hold(GameLogic.maniacs.Single());
+        WalkTo(maniac.GetPosition(), 6f);
+        TapItem(1);
+        Host.Wait(1f);
+        Assert.True(maniac.HasEffect<StunEffect>());
+        TapItem(2);
+        Host.Wait(1f);
+        Assert.True(Me.HasEffect<EnergyDrinkEffect>());
+        Assert.Equal(new[] { "Map1", null, null }, Me.slots.Select(s => s.value == null ? null : s.value.item.id));
+    }
+
+    [Fact]
+    public void SurvivorRepairsWithAToolBoxAndHealsWithAFirstAid()
+    {
+        StartMatch(false, "ToolBox1", "FirstAid1");
+        StunManiac();
+        WalkTo(GameLogic.generators.OrderBy(g => g.Distance(Me)).First().GetPosition(), 1.5f);
+        TapAbility("Repair");
+        TapItem(0);
+        Host.Wait(3f);
+        Assert.True(Me.HasEffect<DurationEffect>());
+        Assert.True(Me.slots[0].value.amount.value < 1f);
+        ActionManager.Do(Me, ActionManager.PlayerAction.SetState, PlayerState.Wounded);
+        Host.Wait(0.5f);
+        TapAbility("HealSelf");
+        WaitFor(() => Me.CheckState(PlayerState.Normal), 20f);
+        Assert.Null(Me.slots[1].value);
     }
 
     [Fact]
