@@ -34,6 +34,13 @@ public class HostTests : IDisposable
         server.Start();
     }
 
+    // Runs the game until done, or 10 s of real time: the server's answers come in real time.
+    static void WaitFor(Func<bool> done)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 10) Host.Wait(0.5f);
+    }
+
     static string Text(string path) { return Host.Find("/UI Root/" + path).GetComponent<UILabel>().text; }
 
     static bool Shown(string path) { return Host.Find("/UI Root/" + path) != null; }
@@ -169,7 +176,7 @@ public class HostTests : IDisposable
         PlayerPrefs.Save();
         Host.Start();
 
-        Host.Wait(30f);
+        WaitFor(() => PlayerPrefs.GetInt("StoragePlayerData_heartEnergy") == 4);
 
         Assert.Equal(4, PlayerPrefs.GetInt("StoragePlayerData_heartEnergy"));
         Assert.False(Shown("UIInternetConnectionError/objForm"));
@@ -181,7 +188,7 @@ public class HostTests : IDisposable
         StartServer(101);
         Host.Start();
 
-        Host.Wait(30f);
+        WaitFor(() => Shown("Dialogs/popupWindow/btnMain/Label") && Text("Dialogs/popupWindow/btnMain/Label") == "Обновить");
 
         Assert.Equal("Обновить", Text("Dialogs/popupWindow/btnMain/Label"));
     }
@@ -299,7 +306,7 @@ public class HostTests : IDisposable
     {
         StartServer(0);
         Host.Start();
-        for (int i = 0; i < 100 && HeartEnergyRegeneration.GetLastTimeStampReal() < 1000; i++) Host.Wait(0.1f);
+        WaitFor(() => HeartEnergyRegeneration.GetLastTimeStampReal() >= 1000);
         Tap("UIMainMenu/btnGoToShop");
         Tap("UIShopNew/folderBoxes");
         Tap("UIShopNew/objFrameBoxes/btnItemBox");
@@ -314,7 +321,8 @@ public class HostTests : IDisposable
         Tap("AdsController/cardHeroesAd/btnClose");
         Tap("UIShopNew/panelDialog/btnDialogGetReward");
         Assert.False(string.IsNullOrEmpty(StoragePlayerDataOperations.GetInventoryItem_Id(0)));
-        Assert.Equal("60м 00с", Text("UIShopNew/objFrameBoxes/btnItemBox/Label"));
+        // An hour's cooldown, less the second the server's clock may have ticked meanwhile.
+        Assert.Matches("^(60м 00с|59м 5[89]с)$", Text("UIShopNew/objFrameBoxes/btnItemBox/Label"));
         Host.Wait(0.5f);
         Tap("UIShopNew/objFrameBoxes/btnHeartBox");
         Host.Wait(0.5f);
