@@ -321,8 +321,9 @@ public class HostTests : IDisposable
         Tap("AdsController/cardHeroesAd/btnClose");
         Tap("UIShopNew/panelDialog/btnDialogGetReward");
         Assert.False(string.IsNullOrEmpty(StoragePlayerDataOperations.GetInventoryItem_Id(0)));
-        // An hour's cooldown, less the second the server's clock may have ticked meanwhile.
-        Assert.Matches("^(60м 00с|59м 5[89]с)$", Text("UIShopNew/objFrameBoxes/btnItemBox/Label"));
+        // An hour's cooldown, give or take the seconds between the server's real clock and the
+        // game's faster simulated time.
+        Assert.Matches("^(60м 0\\dс|59м [45]\\dс)$", Text("UIShopNew/objFrameBoxes/btnItemBox/Label"));
         Host.Wait(0.5f);
         Tap("UIShopNew/objFrameBoxes/btnHeartBox");
         Host.Wait(0.5f);

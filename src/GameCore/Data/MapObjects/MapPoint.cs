@@ -18,7 +18,7 @@ namespace GameCore.Data.MapObjects
             return uniqueID;
         }
 
-        public Point GetPosition()
+        public virtual Point GetPosition()
         {
             return position;
         }
@@ -28,7 +28,7 @@ namespace GameCore.Data.MapObjects
             return Point.Empty;
         }
 
-        public float GetState()
+        public virtual float GetState()
         {
             return 0f;
         }
@@ -40,7 +40,7 @@ namespace GameCore.Data.MapObjects
 
         public float Distance(Point target)
         {
-            return position.Distance(target);
+            return GetPosition().Distance(target);
         }
     }
 }
