@@ -3,6 +3,7 @@ using System.IO;
 using GameCore.Common;
 using GameCore.Common.AudioSystem;
 using GameCore.Data;
+using GameCore.UI.Common;
 using GameCore.UI.Shop;
 using UnityEngine;
 using Xunit;
@@ -171,14 +172,16 @@ public class HostTests : IDisposable
     public void HeartsRegenerateFromTheServerClock()
     {
         StartServer(0);
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         PlayerPrefs.SetInt("StoragePlayerData_heartEnergy", 2);
-        PlayerPrefs.SetInt("StoragePlayerData_timestamp", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3700);
+        PlayerPrefs.SetInt("StoragePlayerData_timestamp", (int)now - 3700);
         PlayerPrefs.Save();
         Host.Start();
 
         WaitFor(() => PlayerPrefs.GetInt("StoragePlayerData_heartEnergy") == 4);
 
         Assert.Equal(4, PlayerPrefs.GetInt("StoragePlayerData_heartEnergy"));
+        Assert.InRange(HeartEnergyRegeneration.lastTimeStamp, now, now + 10);
         Assert.False(Shown("UIInternetConnectionError/objForm"));
     }
 
@@ -191,6 +194,7 @@ public class HostTests : IDisposable
         WaitFor(() => Shown("Dialogs/popupWindow/btnMain/Label") && Text("Dialogs/popupWindow/btnMain/Label") == "Обновить");
 
         Assert.Equal("Обновить", Text("Dialogs/popupWindow/btnMain/Label"));
+        Assert.False(UIDialogs_Standart.isDeactivateOnPress);
     }
 
     [Fact]
