@@ -337,13 +337,26 @@ public class HostTests : IDisposable
     }
 
     [Fact]
-    public void AGoldPackIsNotPaidByTheBillingStandIn()
+    public void TheGoldFolderSellsTheServersPacksAtTheStoresPricesAndCreditsOnlyAPaidOne()
     {
+        StartServer(0);
         Host.Start();
-        UIShopNew_Gold.listOfProducts.Add(new UIShopNew_Gold.ProductDataShop(MiniJSON.JSONObject.Parse(@"{""id"":""gold500"",""gold"":""500""}")));
+        WaitFor(() => UIShopNew_Gold.listOfProducts.Count > 0);
         Tap("UIMainMenu/btnGoToShop");
-        Assert.Equal("500 золота", Text("UIShopNew/objFrameGold/elements0/titleLabel"));
-        Tap("UIShopNew/objFrameGold/elements0/btnBuy");
+        Assert.Equal("500 золота", Text("UIShopNew/objFrameGold/elements1/titleLabel"));
+        Assert.Equal("4.49 USD", Text("UIShopNew/objFrameGold/elements1/priceLabel"));
+        Assert.False(Shown("UIShopNew/objFrameGold/elements3"));
+        Tap("UIShopNew/objFrameGold/elements1/btnBuy");
         Assert.Equal(50, StoragePlayerData.inst.gold);
+        try
+        {
+            Prime31.IAPModule_v02.purchasesAllowed = true;
+            Tap("UIShopNew/objFrameGold/elements1/btnBuy");
+        }
+        finally
+        {
+            Prime31.IAPModule_v02.purchasesAllowed = false;
+        }
+        Assert.Equal(600, StoragePlayerData.inst.gold);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the MiniJSON JSONObject reader (the server's answers): Parse gives a JSON object
 // read by key, or null when the text is not a JSON object. The parsing is done by System.Text.Json.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -58,6 +59,17 @@ namespace MiniJSON
         {
             var value = obj[key] as JsonObject;
             return value == null ? null : new JSONObject(value);
+        }
+
+        // The objects of an array; empty when missing.
+        public List<JSONObject> GetArray(string key)
+        {
+            var list = new List<JSONObject>();
+            var array = obj[key] as JsonArray;
+            if (array != null)
+                foreach (var item in array)
+                    if (item is JsonObject) list.Add(new JSONObject((JsonObject)item));
+            return list;
         }
     }
 }

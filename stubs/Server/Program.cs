@@ -1,7 +1,8 @@
-// Stand-in for the game's server: answers the clock (api/main/timestamp) and the version
-// (api/main/getVersion) in the form the game parses, and takes the statistics events
-// (api/main/statistic). Listens on 127.0.0.1, port GAME_SERVER_PORT (default 5080); the version
-// is GAME_SERVER_VERSION (default 0, so never newer than the game's VersionCode).
+// Stand-in for the game's server: answers the clock (api/main/timestamp), the version
+// (api/main/getVersion) and the gold packs on sale (api/main/getGoldPacks) in the form the game
+// parses, and takes the statistics events (api/main/statistic). Listens on 127.0.0.1, port
+// GAME_SERVER_PORT (default 5080); the version is GAME_SERVER_VERSION (default 0, so never newer
+// than the game's VersionCode).
 using System;
 using System.Net;
 using System.Text;
@@ -14,6 +15,12 @@ namespace GameServer
         HttpListener listener = new HttpListener();
         int version;
         int statistics;
+
+        // The packs' ids are the store's products; price and currency are the server's own list price.
+        const string GoldPacks = "{\"packs\":["
+            + "{\"id\":\"gold100\",\"price\":\"0.99\",\"currency\":\"USD\",\"gold\":\"100\",\"bonus\":\"0\"},"
+            + "{\"id\":\"gold500\",\"price\":\"3.99\",\"currency\":\"USD\",\"gold\":\"500\",\"bonus\":\"50\"},"
+            + "{\"id\":\"gold1200\",\"price\":\"7.99\",\"currency\":\"USD\",\"gold\":\"1200\",\"bonus\":\"200\"}]}";
 
         public int StatisticsCount { get { return statistics; } }
 
@@ -63,6 +70,8 @@ namespace GameServer
                     return "{\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}";
                 case "/api/main/getVersion":
                     return "{\"version\":" + version + "}";
+                case "/api/main/getGoldPacks":
+                    return GoldPacks;
                 case "/api/main/statistic":
                     int count = Interlocked.Increment(ref statistics);
                     Console.WriteLine("statistic #" + count + ": type=" + request.QueryString["type"] + " value=" + request.QueryString["value"] + " value2=" + request.QueryString["value2"]);

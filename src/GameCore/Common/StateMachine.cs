@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using GameCore.Net;
 using GameCore.Server.Game;
 using GameCore.UI.CharacterSelection;
 using GameCore.UI.Common;
@@ -127,7 +128,31 @@ namespace GameCore.Common
 
         void Start()
         {
+            Prime31.IAPModule_v02.purchaseSucceeded = UIShopNew_Gold.PurchaseSuccess;
+            StartCoroutine(LoadGoldPacks());
             State = GameState.MainMenu;
+        }
+
+        /// <summary>
+        /// The gold packs on sale, asked of the server once at start, then their prices in the store.
+        /// </summary>
+        IEnumerator LoadGoldPacks()
+        {
+            JSONWWW www = new JSONWWW(global::Net.NetSystem.inst.urlServer + "api/main/getGoldPacks");
+            while (www.processing)
+            {
+                yield return null;
+            }
+            MiniJSON.JSONObject response = www.GetResponse();
+            if (response == null)
+            {
+                yield break;
+            }
+            foreach (MiniJSON.JSONObject pack in response.GetArray("packs"))
+            {
+                UIShopNew_Gold.listOfProducts.Add(new UIShopNew_Gold.ProductDataShop(pack));
+            }
+            PurchaseDataCollector.CollectDataStatic();
         }
 
         /// <summary>

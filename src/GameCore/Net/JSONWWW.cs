@@ -133,6 +133,9 @@ namespace GameCore.Net
 					downloader = null;
 					return false;
 				}
+
+				if(!downloader.isDone)
+					return true;
 				
 				if(!string.IsNullOrEmpty(downloader.error))
 				{
