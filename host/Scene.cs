@@ -186,7 +186,8 @@ public static class Scene
         ["LevelData.drop"] = g => Prefab(g),
         ["LevelData.FollowPlayer"] = g => Add(g, "FollowPlayerController"),
         ["Steps.prefab"] = g => Prefab(g, "SpriteRenderer"),
-        ["UIMapTopLine.labelStateLine"] = g => Add(g, "TweenAlpha"),
+        // The status line starts hidden; its fade shows it forward (0 to 1) and hides it in reverse.
+        ["UIMapTopLine.labelStateLine"] = g => { Add(g, "TweenAlpha"); var fade = g.GetComponent<TweenAlpha>(); fade.from = 0f; fade.to = 1f; g.GetComponent<UIWidget>().alpha = 0f; },
         // The door's and chest's tweens wait for the game to play them.
         ["DoorController.openTween"] = g => ((Behaviour)Get(g, "TweenRotation")).enabled = false,
         ["ChestController.tween"] = g => ((Behaviour)Get(g, "TweenRotation")).enabled = false,
@@ -348,8 +349,7 @@ public static class Scene
         Spawn("Door", 18f, -15f, "DoorController", "BoxCollider");
         Spawn("Gate", 0f, -18f, "GateController", "BoxCollider", "Animator");
         Spawn("Exit", 0f, -24f);
-        Spawn("Gallows", -12f, 15f);
-        Spawn("Gallows", 12f, 15f);
+        for (int i = 0; i < 4; i++) Spawn("Gallows", -18f + 12f * i, 15f);
         map.SetActive(false);
         return map;
     }

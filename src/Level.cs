@@ -207,6 +207,8 @@ public class Level : MonoBehaviour
 		StoragePlayerDataOperations.RankDown(character.id);
 
 		StoragePlayerData.inst.heartEnergy--;
+		// A match left by the exit button never reached the rewards' reset.
+		RewardsController.ResetRewards();
 
 		var spawns = FindObjectsOfType<SpawnPoint>().ToList();
 		// Hidden spawn points are destroyed before the per-type lookups below run.

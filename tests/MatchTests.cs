@@ -383,11 +383,12 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
-    public void ExitButtonLeavesWithoutRewards()
+    public void ExitButtonLeavesWithoutRewardsWhileTheBotsStillRunAndNothingThrows()
     {
         StartMatch(false);
         Tap("UIMap/btnExit");
         Host.Wait(1f);
+        Assert.Empty(EngineHost.Exceptions);
 
         Assert.Equal(StateMachine.GameState.MainMenu, StateMachine.State);
         Assert.Null(GameObject.Find("/UI Root/UIRewards"));
@@ -409,5 +410,59 @@ public class MatchTests : IDisposable
         var start = Me.state.position.value;
         Host.Wait(5f);
         Assert.NotEqual(start, Me.state.position.value);
+    }
+
+    [Fact]
+    public void ManiacHangsThreeSurvivorsEachOnAGallowsOfItsOwn()
+    {
+        StartMatch(true);
+        var gallows = UnityEngine.Object.FindObjectsOfType<SpawnPoint>().Where(sp => sp.type == SpawnType.Gallows).Select(sp => sp.position).ToList();
+        foreach (var other in GameLogic.survivors.Take(3).Select(Hold).ToList())
+        {
+            ActionManager.Do(other, ActionManager.PlayerAction.SetState, PlayerState.Stunned);
+            WalkTo(other.GetPosition(), 1.5f);
+            TapAbility("Teleport");
+            WaitFor(() => other.CheckState(PlayerState.Hanged), 6f);
+        }
+        Host.Wait(0.5f);
+        var hanged = GameLogic.survivors.Where(s => s.CheckState(PlayerState.Hanged)).Select(s => s.GetPosition()).ToList();
+        Assert.Equal(3, hanged.Distinct().Count(gallows.Contains));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void AMatchLeftByTheExitButtonLeavesNoRewardCountersToTheNext()
+    {
+        StartMatch(true);
+        var other = Other(PlayerState.Normal);
+        WalkTo(other.GetPosition(), 1.5f);
+        WaitFor(() => RewardsController.maniakHitCount > 0, 5f);
+        Tap("UIMap/btnExit");
+        Host.Wait(1f);
+        ToLobby(true);
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(1f);
+        Assert.Equal(0, RewardsController.maniakHitCount);
+    }
+
+    [Fact]
+    public void TheTestLobbysBotPopupsSetTheBotOfTheirSlotInEachLobby()
+    {
+        Start();
+        ToLobby(true);
+        // Each lobby shuffles its slots: by the third, slots hold other bots than in the first.
+        for (int round = 0; round < 2; round++)
+        {
+            Tap("UILobbyAITest/BtnBack");
+            Tap("UICharacterSelection/btnStartGame");
+            Host.Wait(0.5f);
+        }
+        for (int i = 0; i < 4; i++)
+            for (int n = 0; n < i; n++) Tap("UILobbyAITest/playerSurvivals" + i + "/AI/levelPopup");
+        var levels = Enumerable.Range(0, 4).ToDictionary(i => Text("UILobbyAITest/playerSurvivals" + i + "/labelPlayerName"),
+            i => int.Parse(Text("UILobbyAITest/playerSurvivals" + i + "/AI/levelPopup/Label")));
+        Tap("UILobbyAITest/BtnStart");
+        Host.Wait(1f);
+        Assert.Equal(levels, GameLogic.survivors.ToDictionary(s => s.state.username, s => s.state.aiLevel));
     }
 }

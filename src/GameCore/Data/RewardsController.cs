@@ -78,6 +78,8 @@ namespace GameCore.Data
             maniakHitCount          = 0;
             maniakCatchCount        = 0;
             maniakKillCount         = 0;
+            maniakDoorCount         = 0;
+            maniakGeneratorCount    = 0;
 
             survivalGeneratorsRepaired  = 0;
             survivalPlayersHealed       = 0;

@@ -41,9 +41,10 @@ void Awake () {
 
 /// <summary>
 /// Pushes the stored values back into the popups each time the panel is shown, since the lobby may
-/// have regenerated them.
+/// have regenerated them and pointed the animator at another bot.
 /// </summary>
 void OnEnable () {
+	_playerData = (animator != null) ? animator.playerData : GameSessionData.maniac;
 	SetRole(_playerData.aiRole);
 	SetLevel(_playerData.aiLevel);
 }

@@ -14,8 +14,8 @@ public class AI_EscapeLevel : AI_Move {
     }
 
     protected override IMapObject GetTarget() {
-        // The nearest exit is chosen; First throws when there are no exits.
-        return GameLogic.exits.OrderBy(val => val.Distance(player)).First();
+        // The nearest exit is chosen; none once the level has ended and cleared them.
+        return GameLogic.exits.OrderBy(val => val.Distance(player)).FirstOrDefault();
     }
 }
 }
