@@ -232,6 +232,12 @@ public static class Host
         var sb = new StringBuilder();
         var root = GameObject.Find("/UI Root");
         if (root != null) Print(root.transform, root.name, 0, sb);
+        // While a match runs, each player's name (the local one as the HUD names it), position
+        // (x z) and state: the least that stands in for the view of the map.
+        if (GameCore.Common.StateMachine.State == GameCore.Common.StateMachine.GameState.Game)
+            foreach (var p in GameCore.Server.Game.GameLogic.players)
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player {0}: {1:0.0} {2:0.0} {3}",
+                    p.state.username, p.state.position.value.x, p.state.position.value.y, p.state.state.value));
         return sb.ToString();
     }
 
