@@ -248,7 +248,8 @@ public static class Host
         if (!g.activeInHierarchy) return false;
         var label = g.GetComponent<UILabel>();
         var slider = g.GetComponent<UISlider>();
-        string text = label != null && label.text.Trim() != "" ? ": " + label.text.Replace("\n", " / ")
+        // A label faded out (alpha 0) shows no text.
+        string text = label != null && label.alpha > 0f && label.text.Trim() != "" ? ": " + label.text.Replace("\n", " / ")
             : slider != null ? ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) : "";
         var ub = g.GetComponent<UIButton>();
         bool button = ub != null || Scene.Get(g, "GalvaroSimpleButton") != null || g.GetComponent<UIPopupList>() != null;
