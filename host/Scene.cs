@@ -517,6 +517,9 @@ public static class Scene
                 if (ft.IsArray) { var a = Array.CreateInstance(el, l.Count); l.CopyTo(a, 0); f.SetValue(c, a); }
                 else f.SetValue(c, l);
             }
+            else if (ft == typeof(Color) && value.Equals(default(Color)))
+                // A colour left unset is a visible placeholder (white), not transparent black.
+                f.SetValue(c, Color.white);
             else if (value == null && ft == typeof(Material))
                 f.SetValue(c, new Material((Shader)null));
             else if (value == null && ft.IsClass && ft.IsSerializable && !ft.IsArray && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null)
