@@ -160,9 +160,9 @@ public static class Host
 
     // A finger put on the object, moved to the other object (or by dx dy), and lifted, as NGUI's
     // camera sends it: OnPress(true), OnDragStart, OnDrag, a frame, OnDragEnd and OnPress(false).
+    // On the object that a hold still holds, it goes on with that finger, without a new press.
     public static bool Drag(string path, string to)
     {
-        Release();
         var g = Find(path);
         if (g == null) return false;
         var target = Find(to);
@@ -173,14 +173,21 @@ public static class Host
         else if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
             && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy)) delta = new Vector2(dx, dy);
         else return false;
-        UICamera.currentTouchID = -1;
-        Input.SetMouseButton(0, true);
-        g.transform.SendMessage("OnPress", true);
-        Step();
+        bool holding = g == held;
+        if (!holding)
+        {
+            Release();
+            UICamera.currentTouchID = -1;
+            Input.SetMouseButton(0, true);
+            g.transform.SendMessage("OnPress", true);
+            Step();
+        }
         g.transform.SendMessage("OnDragStart");
         g.transform.SendMessage("OnDrag", delta);
         Step();
         g.transform.SendMessage("OnDragEnd");
+        held = null;
+        Input.SetTouches();
         Input.SetMouseButton(0, false);
         g.transform.SendMessage("OnPress", false);
         Step();
@@ -190,7 +197,7 @@ public static class Host
     static GameObject held;
 
     // A finger held still on the object for that long (a touch at its place on the 1280x720 screen,
-    // where a UI unit is a pixel); it lifts before the next command but show.
+    // where a UI unit is a pixel); it lifts before the next command but show and a drag of it.
     public static bool Hold(string path, float seconds)
     {
         Release();
@@ -236,8 +243,11 @@ public static class Host
         // (x z) and state: the least that stands in for the view of the map.
         if (GameCore.Common.StateMachine.State == GameCore.Common.StateMachine.GameState.Game)
             foreach (var p in GameCore.Server.Game.GameLogic.players)
+            {
+                var at = GameCore.Tools.GeomUtils.Convert2DToTopDown(p.state.position.value);
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player {0}: {1:0.0} {2:0.0} {3}",
-                    p.state.username, p.state.position.value.x, p.state.position.value.y, p.state.state.value));
+                    p.state.username, at.x, at.z, p.state.state.value));
+            }
         return sb.ToString();
     }
 

@@ -146,6 +146,8 @@ public static class Scene
         // An item's count and charge sit on its button, and go with it when the slot empties.
         ["UIItemButton.amount"] = "button/",
         ["UIItemButton.progressBar"] = "button/",
+        // Its press trigger sits on the button, the object a finger touches.
+        ["UIItemButton.pressEvent"] = "button",
     };
 
     // What a field's object needs beyond its own component.

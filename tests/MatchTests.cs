@@ -365,6 +365,20 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void AHudItemIsDroppedOnlyByADragAfterALongPress()
+    {
+        StartMatch(false, "Map1");
+        StunManiac();
+        const string button = "UI Root/UIMap/Items/slots0/UIItemButton/button";
+        Host.Run("drag " + button + " 0 150");
+        Assert.NotNull(Me.slots[0].value);
+        Host.Run("hold " + button + " 0.5");
+        Host.Run("drag " + button + " 0 150");
+        Assert.Null(Me.slots[0].value);
+        Assert.Single(GameLogic.drops);
+    }
+
+    [Fact]
     public void SurvivorRepairsWithAToolBoxAndHealsWithAFirstAid()
     {
         StartMatch(false, "ToolBox1", "FirstAid1");
