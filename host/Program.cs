@@ -186,11 +186,9 @@ public static class Host
         g.transform.SendMessage("OnDrag", delta);
         Step();
         g.transform.SendMessage("OnDragEnd");
-        held = null;
-        Input.SetTouches();
-        Input.SetMouseButton(0, false);
-        g.transform.SendMessage("OnPress", false);
-        Step();
+        // The finger lifts as a hold's does.
+        held = g;
+        Release();
         return true;
     }
 
