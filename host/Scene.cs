@@ -63,7 +63,7 @@ public static class Scene
     {
         ["Character"] = new[] { "AnimationController", "CharacterController" },
         ["effect_GeneratorNotWorking"] = new[] { "GeneratorEffectsController" },
-        ["ObjectMoveToButton"] = new[] { "GoToButton", "UIFollowTarget" },
+        ["ObjectMoveToButton"] = new[] { "GoToButton", "UIButton", "UIFollowTarget" },
         ["ObjectStatusbarPlayer"] = new[] { "UIStatusBarPlayer", "UIFollowTarget" },
         ["UIAbilityButton"] = new[] { "UIAbilityButton", "UIFollowTarget" },
         ["DarkCloudPlayerTeleportation"] = new[] { "ParticleEffect" },

@@ -376,6 +376,13 @@ public class MatchTests : IDisposable
         Host.Run("drag " + button + " 0 150");
         Assert.Null(Me.slots[0].value);
         Assert.Single(GameLogic.drops);
+        // The survivor standing by it does not pick it up again; its go-to button does.
+        Host.Wait(1f);
+        Assert.Null(Me.slots[0].value);
+        Assert.Contains("ObjectMoveToButton(Clone) [tap]", Host.Show());
+        Tap("UIMap/anchor/ObjectMoveToButton(Clone)");
+        Host.Wait(1.5f);
+        Assert.NotNull(Me.slots[0].value);
     }
 
     [Fact]
