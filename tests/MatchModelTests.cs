@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GameCore.Common;
@@ -303,7 +304,12 @@ public class MatchModelTests
         MatchScene.Create();
         var generator = MatchScene.AddGenerator(1f, 0f);
         var survivor = MatchScene.AddPlayer(0);
-        var courage = SkillFactory.CreateSkill(CharactersStorage.Skills[4], 3);
+        // On a device whose locale writes a decimal comma, the config's "-0.2" reads the same.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+        BaseSkill courage;
+        try { courage = SkillFactory.CreateSkill(CharactersStorage.Skills[4], 3); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.IsType<Courage>(courage);
 
         courage.Activate(survivor);

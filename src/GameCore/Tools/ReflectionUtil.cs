@@ -32,7 +32,7 @@ namespace GameCore.Tools
                     return;
                 }
 
-                field.SetValue(instance, float.Parse(tokens[1]));
+                field.SetValue(instance, float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture));
             });
 
             return instance;
