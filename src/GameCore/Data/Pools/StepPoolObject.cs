@@ -58,6 +58,8 @@ namespace GameCore.Data.Pools
         public void Hide()
         {
             _targetAlpha = 0f;
+            // A step already faded out gets no more fade steps, so it is returned to the pool here.
+            SetAlpha(_alpha);
         }
 
         IEnumerator CheckVisibilityCoro()
