@@ -126,9 +126,9 @@ namespace GameCore.Net
 				// A request that lost the slot to a newer one, or that has run past 20 s, is
 				// abandoned.
 				if((options & Options.SkipCollisionCheck) != Options.SkipCollisionCheck && command_current != this ||
-				   Time.realtimeSinceStartup - command_start_time > timeout_long)
+				   Time.realtimeSinceStartup - command_start_current > timeout_long)
 				{
-					Log.Write("processing, command time out " + (Time.realtimeSinceStartup - command_start_time));
+					Log.Write("processing, command time out " + (Time.realtimeSinceStartup - command_start_current));
 					NetHelper.DisposeWWWInBackground(downloader);
 					downloader = null;
 					return false;
