@@ -143,6 +143,7 @@ namespace GameCore.Net
 					if(retry_counter > 0)
 					{
 						retry_counter--;
+						downloader.Dispose();
 						downloader = form_copy != null ? new WWW(url_copy, form_copy) : new WWW(url_copy);
 						Log.Write("=================RETRY REQUEST==================");
 					}

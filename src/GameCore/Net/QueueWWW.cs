@@ -167,6 +167,7 @@ namespace GameCore.Net
 
                     restart_download = false;
                     try_counter--;
+                    downloader.Dispose();
                     downloader = form != null ? new WWW(url, form) : new WWW(url);
                 }
 
