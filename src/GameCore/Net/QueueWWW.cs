@@ -144,7 +144,7 @@ namespace GameCore.Net
                 {
                     // An unkeyed request, or one whose key has expired or been replaced, stops on
                     // an error instead of retrying.
-                    if(!downloaders.ContainsKey(key) || String.IsNullOrEmpty(key))
+                    if(String.IsNullOrEmpty(key) || !downloaders.ContainsKey(key))
                     {
                         try_counter = 0;
                         restart_download = false;
