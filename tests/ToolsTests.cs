@@ -38,6 +38,7 @@ public class ToolsTests : IDisposable
     [InlineData(1, "ок")]
     [InlineData(21, "ок")]
     [InlineData(4, "ше")]
+    [InlineData(32, "ше")]
     [InlineData(7, "же")]
     [InlineData(15, "же")]
     public void NumericVerbAndSentencePickTheirForm(int value, string verb)

@@ -332,15 +332,16 @@ namespace GameCore.Tools
                 return string.Empty;
             }
 
-            // Only value % 20 is used, so 21 gives 1 but 25 gives 5, and 0 falls into verb[1].
-            // Negative values also take verb[1].
-            value %= 20;
+            // The last two digits decide, and from 20 upward only the last one, as in
+            // GetProperNumeralString.
+            value %= 100;
+            if(value >= 20) {value %= 10;}
 
             if(value == 1)
             {
                 return verb[0];
             }
-            else if(value <= 4)
+            else if(value >= 2 && value <= 4)
             {
                 return verb[1];
             }
