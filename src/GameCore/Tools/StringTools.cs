@@ -368,8 +368,8 @@ namespace GameCore.Tools
 
         public static string GetNumericSentense(int num, string str_1, string str_2, string str_5)
         {
-            // 11–19 always take the plural form; otherwise the last digit decides.
-            if(num > 10 && num < 20)
+            // Last two digits 11–19 always take the plural form; otherwise the last digit decides.
+            if(num % 100 > 10 && num % 100 < 20)
             {
                 return str_5;
             }
