@@ -198,9 +198,11 @@ namespace GameCore.Server.Game
                                 DropNotBaseItem(chest.gold, chest.heart, chest.GetPosition (), chest.spawnPoint);
                             }
 
-                            // Clearing the item keeps it from being dropped twice on later
-                            // progress updates. Gold and heart are left unchanged.
+                            // Clearing the contents keeps them from being dropped twice on later
+                            // progress updates.
                             chest.item = null;
+                            chest.gold = 0;
+                            chest.heart = 0;
                         }).AddTo (tails);
                 }, chestsCount);
 
