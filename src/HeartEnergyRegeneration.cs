@@ -248,6 +248,7 @@ public class HeartEnergyRegeneration : MonoBehaviour
 
                 if (listOfLabelTimers[i].label == null)
                 {
+                    listOfLabelTimers.RemoveAt(i);
                     continue;
                 }
 
