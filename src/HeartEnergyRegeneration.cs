@@ -309,6 +309,7 @@ public class HeartEnergyRegeneration : MonoBehaviour
                     }
                 }
             }
+            downloader.Dispose();
             yield return new WaitForSeconds(1f);
         } while (true);
     }
