@@ -36,12 +36,15 @@ public class MatchTests : IDisposable
 
     // A fresh start with the random numbers of the bots, the match and the paths seeded, so that
     // each run plays the same match.
-    static void Start()
+    static void Start(System.Random random = null)
     {
         Host.Start();
         UnityEngine.Random.InitState(1);
-        typeof(GameRandom).GetField("random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameLogic.random, new System.Random(1));
+        typeof(GameRandom).GetField("random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameLogic.random, random ?? new System.Random(1));
     }
+
+    // Every roll of the match at its lowest.
+    class LowRolls : System.Random { public override int Next(int maxValue) { return 0; } }
 
     static PlayerObject Me { get { return PlayerObject.ourPlayerObject; } }
 
@@ -449,6 +452,19 @@ public class MatchTests : IDisposable
         var hanged = GameLogic.survivors.Where(s => s.CheckState(PlayerState.Hanged)).Select(s => s.GetPosition()).ToList();
         Assert.Equal(3, hanged.Distinct().Count(gallows.Contains));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void ABotTakesOnlyAnActionWhoseCheckHolds()
+    {
+        // Lowest rolls put Explore and Idle below zero, the priority a failed check used to keep.
+        Start(new LowRolls());
+        ToLobby(false);
+        Tap("UILobbyAITest/BtnStart");
+        var ai = Level.instance.characters[GameLogic.maniacs.Single()].GetComponent<AIController>();
+        var last = ai.currentAction;
+        for (int i = 0; i < 90; i++, Host.Step())
+            if (ai.currentAction != last && (last = ai.currentAction) != null) Assert.True(last.Check(), last.Action);
     }
 
     [Fact]

@@ -227,8 +227,10 @@ namespace GameCore.Common.Game.Controller.AI
                     return;
 
                 var pr = GameLogic.random.GetRandom(act.priority, act.priorityDispersion);
-                // A failing Check keeps the action with priority 0 rather than removing it.
-                act.resultPriority = act.Check() ? pr : 0;
+                // An action whose Check fails is left out.
+                if (!act.Check())
+                    return;
+                act.resultPriority = pr;
                 this.filteredActions.Add(act);
             });
 
