@@ -354,8 +354,14 @@ public class MatchTests : IDisposable
     public void SurvivorReadsAMapThrowsAGrenadeAndDrinksAnEnergyDrink()
     {
         StartMatch(false, "Map1", "Grenade1", "EnergyDrink1");
+        // Another survivor viewed: the map's camera distance is ours, so the camera stays.
+        Tap("UIMap/btnSwitch");
+        var camera = Level.instance.cameraController.dynamicCamera.transform;
+        float height = camera.localPosition.y;
         TapItem(0);
         Assert.True(Me.HasEffect<MapEffect>());
+        Host.Wait(0.6f);
+        Assert.Equal(height, camera.localPosition.y);
         var maniac = Hold(GameLogic.maniacs.Single());
         WalkTo(maniac.GetPosition(), 6f);
         TapItem(1);

@@ -29,6 +29,7 @@ namespace GameCore.Common.Game
 
         private FollowPlayerController _followPlayer;
         private Cell<int> cameraState = new Cell<int>();
+        private System.IDisposable _cameraDistance;
         void Awake()
         {
             var aspect = (float)Screen.width / Screen.height;
@@ -80,8 +81,9 @@ namespace GameCore.Common.Game
             oldContainer.target = currentPlayer;
             newContainer.target = currentPlayer;
             PlayerStatusbarManager.inst.SetCurrentPlayer (player.playerObject);
-            // Every ShowPlayer call adds another listener and none are removed.
-            currentPlayer.playerObject.cameraDistance.ListenUpdates(val =>
+            // Only the shown player's distance moves the camera: the previous listener is released.
+            if (_cameraDistance != null) _cameraDistance.Dispose();
+            _cameraDistance = currentPlayer.playerObject.cameraDistance.ListenUpdates(val =>
             {
                 if (currentPlayer.playerObject.HasEffect<MapEffect>())
                 {
