@@ -59,6 +59,9 @@ public class HostTests : IDisposable
         Assert.Equal("50", Text("UIMainMenu/labelMoney"));
         Assert.Equal("5", Text("UIMainMenu/labelHeartEnergy"));
         Assert.False(Shown("UISettings"));
+        // The menu's music at its manifest volume (60) times the squared setting (0.75).
+        Host.Wait(4f);
+        Assert.Equal(0.6f * 0.75f * 0.75f, Host.Find("/StateMachine/background").GetComponent<AudioSource>().volume, 2);
     }
 
     [Fact]

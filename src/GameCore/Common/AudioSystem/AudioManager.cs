@@ -591,8 +591,8 @@ namespace GameCore.Common.AudioSystem
                 bgActualLevel = dataBG[sound_background.clip.name].volume * 0.01f;
             }
             // User volume is squared for a gentler low end, e.g. 0.75 gives 0.5625 before the fade
-            // factors.
-            sound_background.volume = bgAudioDumper * backgroundVolumeSettings * backgroundVolumeSettings * bgAudioDumperFX * totalBGAudioDumper;
+            // factors and the track's manifest level.
+            sound_background.volume = bgAudioDumper * backgroundVolumeSettings * backgroundVolumeSettings * bgAudioDumperFX * totalBGAudioDumper * bgCurrentAmplutude;
         }
 
         //=============================================================================
