@@ -285,7 +285,10 @@ namespace GameCore.Common.AudioSystem
                     {
                         source.PlayDelayed((float)data.delay);
                     }
-                    source.PlayDelayed(V_delay);
+                    else
+                    {
+                        source.PlayDelayed(V_delay);
+                    }
                     lastUsedSource = source;
                 }
                 else
