@@ -544,7 +544,7 @@ namespace GameCore.Common.AudioSystem
                     
                     // Stops ducking once the time left is shorter than the time needed to recover,
                     // so music is back at full when the timer ends.
-                    if (timeOfDumpFx < (1.0f - bgAudioDumperFX) * 2f)
+                    if (timeOfDumpFx < (1.0f - bgAudioDumperFX) / bgAudioDumperFX_speed)
                     {
                         timeOfDumpFx = 0f;
                     }
