@@ -127,8 +127,8 @@ namespace GameCore.Common
                 if (!panelNames.Contains(key) && donotdeactivate.Contains(key))
                     continue;
 
-                // Animated pop-ups are neither shown nor hidden here; windowToClose and
-                // windowToOpen are only recorded.
+                // Animated pop-ups are not toggled in this loop; windowToClose and windowToOpen
+                // are recorded and switched after it.
                 if (pop_up_windows.ContainsKey(key) && !donotanimatewindow.Contains(key))
                 {
                     if (panel_pool[key].gameObject.activeSelf)
@@ -146,6 +146,11 @@ namespace GameCore.Common
                     panel_pool[key].gameObject.SetActiveSafe(panelNames.Contains(key));
                 }
             }
+
+            if (windowToClose != null && windowToClose != windowToOpen)
+                windowToClose.gameObject.SetActiveSafe(false);
+            if (windowToOpen != null)
+                windowToOpen.gameObject.SetActiveSafe(true);
 
             // Clearing makes DoNotDeactivate and DoNotAnimate apply to a single Activate call.
             donotdeactivate.Clear();
