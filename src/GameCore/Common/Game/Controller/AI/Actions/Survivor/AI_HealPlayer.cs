@@ -13,9 +13,7 @@ public class AI_HealPlayer : AI_AbilityPath {
     protected override BaseAbility GetAbility(IMapObject target) {
         // Uses a first-aid item if one is held before starting the heal.
         UseItem<FirstAid>();
-        // Picks the target again rather than using the argument, so the heal may aim at another
-        // survivor.
-        return NextAbility<Heal>(GetTarget());
+        return NextAbility<Heal>(target);
     }
 
     protected override IMapObject GetTarget() {
