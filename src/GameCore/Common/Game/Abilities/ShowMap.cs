@@ -15,6 +15,7 @@ namespace GameCore.Common.Game.Abilities
     public class ShowMap : BaseAbility
     {
         public float mapDistance;
+        private System.IDisposable moveListener;
 
         public ShowMap(AbilityData data) : base(data) {}
 
@@ -41,9 +42,9 @@ namespace GameCore.Common.Game.Abilities
         protected override IEnumerator ProcessInner()
         {
             EffectProcessor.ApplyEffect(carrier, new MapEffect(mapDistance), duration);
-            // A listener is added on every use and is never removed here, so each use adds one
-            // more.
-            carrier.moved.ListenUpdates(val => { if (val) EffectProcessor.RemoveEffect<MapEffect>(carrier); });
+            // The previous use's listener is released, so one listener closes the map.
+            if (moveListener != null) moveListener.Dispose();
+            moveListener = carrier.moved.ListenUpdates(val => { if (val) EffectProcessor.RemoveEffect<MapEffect>(carrier); });
             yield break;
         }
 
