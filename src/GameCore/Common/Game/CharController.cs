@@ -89,7 +89,7 @@ namespace GameCore.Common.Game
 			if(playerObject.isOurPlayerObject) ourCharController = this;
 			
             playerObject.abilities.ToList().ForEach(ability => {
-				ability.recoverStream.Listen(Recover);
+				ability.recoverStream.Listen(Recover).AddTo(tails);
 			});
 
 			// Leaving the hang state hands the spawn point back by clearing its ignore flag; Hang
@@ -124,7 +124,7 @@ namespace GameCore.Common.Game
                     CheckEffect<PoisonKnifeEffect>(UIMapEffectsIcons.EffectType.Poison);
                     CheckEffect<StunEffect>(UIMapEffectsIcons.EffectType.Stun);
                     HighEnergyEffect.SetEffectState(this, playerObject.effects.OfType<EnergyDrinkEffect>().Any());
-                });
+                }).AddTo(tails);
 
                 playerObject.recoverProgress.Listen(progressValue => {
                     PlayerStatusbarManager.inst.UpdateCurrentPlayerStatusBarRecover(progressValue);
@@ -210,7 +210,7 @@ namespace GameCore.Common.Game
             // so other agents route around it.
             playerObject.moved.Bind(val => {
 				if(!val) DisableWalkability();
-			});
+			}).AddTo(tails);
 
 			// The shared material of each renderer is kept as the fully visible base that the fade
 			// lerps from.
