@@ -84,6 +84,7 @@ namespace GameCore.Common.Game
             {
                 tails.Dispose();
                 tails = null;
+                animations.Remove(character.playerObject);
             }
         }
 
