@@ -457,7 +457,7 @@ namespace GameCore.Common.Game
 				audioSource.Stop();
 				audioSource = null;
 			}
-			else
+			else if(!isCancelAll)
 			{
 				if(state.activity.value == PlayerActivity.Heal || state.activity.value == PlayerActivity.Free
 				   || state.activity.value == PlayerActivity.Repair || state.activity.value == PlayerActivity.Open)
