@@ -47,6 +47,13 @@ public class ToolsTests : IDisposable
         Assert.Equal(verb, StringTools.GetNumericSentense(value, "ок", "ше", "же"));
     }
 
+    // As a skill's description gets the unit word after each number that carries the tag.
+    [Fact]
+    public void EachMeterTagGetsItsNumbersWord()
+    {
+        Assert.Equal("5 метров, 2 метра; 1 метра, 3 метров", GalvaroTextTool.CheckNumericValues("5[m], 2[m]; 1[m-rp], 3[m-rp]"));
+    }
+
     [Fact]
     public void ColorHashIsTwoHexDigitsPerChannel()
     {

@@ -13,7 +13,7 @@ namespace Galvaro.Tools
 			int index = 0;
 			
 			string tag = "[m]";
-			if (value.IndexOf(tag) > 0)
+			while (value.IndexOf(tag) > 0)
 			{
 				if (index++ > 10)
 				{
@@ -27,7 +27,7 @@ namespace Galvaro.Tools
 			}
 			
 			tag = "[m-rp]";
-			if (value.IndexOf(tag) > 0)
+			while (value.IndexOf(tag) > 0)
 			{
 				if (index++ > 10)
 				{
