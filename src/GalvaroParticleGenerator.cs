@@ -90,7 +90,7 @@ public class GalvaroParticleGenerator : MonoBehaviour
 			
 			spr.depth = 5;
 			// Requires listOfSprites to have at least one entry.
-			spr.sprite2D = initiator.listOfSprites[0];
+			spr.sprite2D = initiator.listOfSprites[UnityEngine.Random.Range(0, initiator.listOfSprites.Count)];
 			spr.width = spr.sprite2D.texture.width;
 			spr.height = spr.sprite2D.texture.height;
 			spr.color = initiator.colorOfParticles;
