@@ -54,10 +54,10 @@ namespace GameCore.UI.CharacterSelection
 		public static UICharacterSelection_CharacterFrame characterSelected;
 		private static bool isPlayerManiak = false;
 		/// <summary>
-		/// Static list: it survives screen reopenings. Awake is guarded by isAwaked, so the frames
-		/// are added only once per instance.
+		/// Held by the panel: it survives screen reopenings. Awake is guarded by isAwaked, so the
+		/// frames are added only once per instance.
 		/// </summary>
-		private static List<UICharacterSelection_CharacterFrame> listOfCharFrames = new List<UICharacterSelection_CharacterFrame>();
+		private List<UICharacterSelection_CharacterFrame> listOfCharFrames = new List<UICharacterSelection_CharacterFrame>();
 		
 		public UIButton btnBack;
 		public UIButton btnStartGame;
