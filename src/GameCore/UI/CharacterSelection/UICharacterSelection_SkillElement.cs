@@ -225,13 +225,13 @@ namespace GameCore.UI.CharacterSelection
             bool isAllParentsResearched = true;
             if (listOfParents.Count > 0)
             {
-                isAllParentsResearched = false;
+                isAllParentsResearched = true;
 
                 foreach (var parent in listOfParents)
                 {
-                    if (parent.skillLevel > this.skillLevel)
+                    if (parent.skillLevel <= this.skillLevel)
                     {
-                        isAllParentsResearched = true;
+                        isAllParentsResearched = false;
                         break;
                     }
                 }
