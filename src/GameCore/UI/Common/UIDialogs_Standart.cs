@@ -77,8 +77,10 @@ namespace GameCore.UI.Common
                 EventDelegate.Add(btnMain.onClick, new EventDelegate.Callback(delegate
                 {
                     AudioManager.Play(AudioList.MenuClick);
+                    if (isDeactivateOnPress) isFormShown = false;
                     if (actionMain != null) actionMain();
-                    if (isDeactivateOnPress) popupWindow.Hide();
+                    // A dialog that the action opened in this window stays open.
+                    if (isDeactivateOnPress && !isFormShown) popupWindow.Hide();
                 }));
                 if (!string.IsNullOrEmpty(btnSecondText))
                 {
@@ -88,8 +90,10 @@ namespace GameCore.UI.Common
                     EventDelegate.Add(btnSecond.onClick, new EventDelegate.Callback(delegate
                     {
                         AudioManager.Play(AudioList.MenuClick);
+                        if (isDeactivateOnPress) isFormShown = false;
                         if (actionSecond != null) actionSecond();
-                        if (isDeactivateOnPress) popupWindow.Hide();
+                        // A dialog that the action opened in this window stays open.
+                        if (isDeactivateOnPress && !isFormShown) popupWindow.Hide();
                     }));
                 }
                 else
