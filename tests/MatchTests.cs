@@ -243,6 +243,22 @@ public class MatchTests : IDisposable
         Assert.Equal(2, StoragePlayerData.inst.dictionaryCharacters[0].level);
     }
 
+    // The survivor's heart on the HUD beats fastest at full fear (a beat of 0.25 s up to 1.3 times).
+    [Fact]
+    public void AtFullFearTheHeartBeatsFastest()
+    {
+        StartMatch(false);
+        var heart = GameCore.UI.Map.UIMapBottomLine.inst.sprSurvivalHeartbit.transform;
+        float most = 0f;
+        for (int i = 0; i < 30; i++)
+        {
+            Me.state.fear.value = 1f;
+            Host.Step();
+            if (i >= 20) most = Mathf.Max(most, heart.localScale.x);
+        }
+        Assert.True(most > 1.2f);
+    }
+
     [Fact]
     public void LocalSurvivorDiesOnTheGallowsAndLoses()
     {

@@ -94,8 +94,8 @@ namespace GameCore.UI.Map
 					float num2 = 1.3f + -0.19999993f * num;
 					this.sprSurvivalHeartbit.GetComponent<TweenScale>().duration = duration;
 					this.sprSurvivalHeartbit.GetComponent<TweenScale>().to = Vector3.one * num2;
-					// No beat is started at full fear, where num is 0, or while dead.
-					this.UpdateHeartBeat(num > 0f && currentPlayer.state.state.value != PlayerState.Dead);
+					// The beat runs up to full fear, where num is 0, but not while dead.
+					this.UpdateHeartBeat(num >= 0f && currentPlayer.state.state.value != PlayerState.Dead);
 				}
 				bool value = Level.instance.characterController.playerObject.state.isHanged.value;
 				bool dead = Level.instance.characterController.dead;
