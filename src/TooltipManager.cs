@@ -162,7 +162,7 @@ public class TooltipManager : MonoBehaviour
 
 	public bool IsSpeachText()
 	{
-		return bubble_sprite.gameObject.activeSelf;
+		return anchor.gameObject.activeSelf;
 	}
 
 	public enum BubbleDir
