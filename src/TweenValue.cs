@@ -64,8 +64,8 @@ public class TweenValue : UITweener
 	/// Tween the value.
 	/// </summary>
 
-	static public TweenAlpha Begin (GameObject go, float duration, int value, float delay = 0.0f) {
-		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration, delay);
+	static public TweenValue Begin (GameObject go, float duration, int value, float delay = 0.0f) {
+		TweenValue comp = UITweener.Begin<TweenValue>(go, duration, delay);
 		comp.from = comp.value;
 		comp.to = value;
 
