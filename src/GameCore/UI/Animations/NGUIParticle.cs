@@ -21,11 +21,18 @@ namespace GameCore.UI.Animations
 		
 			var particleSystemRenderer = GetComponent<ParticleSystemRenderer>();
 
-			if (particleSystemRenderer != null && particleSystemRenderer.material != null) {
+			if (particleSystemRenderer != null && particleSystemRenderer.sharedMaterial != null) {
 				// Works on a copy, so changing the render queue does not touch the shared material
 				// asset.
-				material = new Material(particleSystemRenderer.material);
+				material = new Material(particleSystemRenderer.sharedMaterial);
 				particleSystemRenderer.material = material;
+			}
+		}
+
+		private void OnDestroy()
+		{
+			if (material != null) {
+				Destroy(material);
 			}
 		}
 
