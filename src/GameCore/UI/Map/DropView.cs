@@ -32,13 +32,13 @@ namespace GameCore.UI.Map
 		private void Awake()
 		{
 			// Shared materials are captured so the fade can lerp from the untouched look toward
-			// emptyMaterial.
+			// emptyMaterial. A renderer captured before keeps that material: the fade gave it a copy.
 			this._meshRenderers = (
 				from val in base.GetComponentsInChildren<Renderer>()
 				select new MaterialRenderer
 				{
 					renderer = val,
-					material = val.sharedMaterial
+					material = (this._meshRenderers ?? new MaterialRenderer[0]).FirstOrDefault(m => m.renderer == val)?.material ?? val.sharedMaterial
 				}).ToArray<MaterialRenderer>();
 			this._particles = base.GetComponentsInChildren<ParticleSystem>();
 		}
