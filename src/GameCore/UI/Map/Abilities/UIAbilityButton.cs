@@ -95,6 +95,8 @@ namespace GameCore.UI.Map.Abilities
             // call per Init.
             EventDelegate.Add(button.onClick, OnClick);
 
+            // A button made ready again lets go of the progress it showed before.
+            tails.Dispose();
             this.ability.GetProgressCell(target).Bind((val) =>
             {
                 // Progress is reversed so the border drains as progress goes from 0 to 1.
@@ -183,6 +185,11 @@ namespace GameCore.UI.Map.Abilities
         private void OnDestroy()
         {
             EventDelegate.Remove(button.onClick, OnClick);
+            tails.Dispose();
+            if (target != null && dictionaryElements.ContainsKey(target) && dictionaryElements[target] == this)
+            {
+                dictionaryElements.Remove(target);
+            }
         }
 
         private void OnClick()
