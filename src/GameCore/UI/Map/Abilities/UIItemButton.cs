@@ -24,6 +24,7 @@ namespace GameCore.UI.Map.Abilities
         private float lastPress = -1f;
 
         private ConnectionCollector tails;
+        private ConnectionCollector slotTails = new ConnectionCollector();
         private bool isAwaked;
 
         /// <summary>
@@ -47,19 +48,20 @@ namespace GameCore.UI.Map.Abilities
 
 
         /// <summary>
-        /// Each Init adds another binding on the slot; the binding is not added to tails, so Clear
-        /// does not release it.
+        /// Each Init ends the binding on the former slot. The binding is kept apart from tails,
+        /// which Fill clears.
         /// </summary>
         public void Init(Cell<BaseItem> slot)
         {
             Awake();
 
             this.slot = slot;
+            slotTails.Dispose();
             
             slot.Bind((val) =>
             {
                 Fill();
-            });
+            }).AddTo(slotTails);
         }
 
         private void Clear()
