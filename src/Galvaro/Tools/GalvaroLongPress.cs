@@ -51,8 +51,13 @@ namespace Galvaro.Tools
 				return;
 			
 			GameCore.UI.UILogList.Log("Input.touchCount = " + Input.touchCount.ToString(), GameCore.UI.UILogList.Tag.None, true);
+			// Without a touch the press is the mouse's, followed while its button is held.
 			if (Input.touchCount <= 0)
+			{
+				fingerId = -2;
+				pressFingerPosition = GalvaroComonTool.GetTouchPosition(Input.mousePosition);
 				return;
+			}
 			
 			// If several touches are in range, the last one found is tracked.
 			for (int i = 0; i < Input.touchCount; i++)
