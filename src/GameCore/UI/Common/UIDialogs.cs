@@ -14,7 +14,7 @@ namespace GameCore.UI.Common
         private const float minShowTime = 1f;
         private const float showTime = 3f;
         public static List<string> listOfMessages = new List<string>();
-        private static float timeOfClear = 0f;
+        private static float timeOfClear = -showTime;
         public UILabel labelGlobalMessage;
         private float currentTimer = 0f;
 
