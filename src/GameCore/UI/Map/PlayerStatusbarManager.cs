@@ -154,7 +154,7 @@ namespace GameCore.UI.Map
 		}
 
 		/// <summary>
-		/// Creates the personal status bar lazily, following the player the camera currently shows.
+		/// Creates the personal status bar lazily, following our own player whoever the camera shows.
 		/// </summary>
 		private void CheckCurrentPlayerStatusBar()
 		{
@@ -162,10 +162,10 @@ namespace GameCore.UI.Map
 			{
 				this.currentPlayerStatusBar = PrefabObject.InstantiatePrefab("ObjectStatusbarPlayer", this.anchor).GetComponent<UIStatusBarPlayer>();
 				this.currentPlayerStatusBarFollowComponent = this.currentPlayerStatusBar.GetComponent<UIFollowTarget>();
-				this.currentPlayerStatusBarFollowComponent.target = Level.instance.cameraController.currentPlayer.transform;
+				this.currentPlayerStatusBarFollowComponent.target = Level.instance.characterController.transform;
 				this.currentPlayerStatusBarFollowComponent.enabled = true;
 			}
-			if (this.currentPlayer.state.isHanged.value)
+			if (Level.instance.characterController.playerObject.state.isHanged.value)
 			{
 				// While hanged the bar is raised by 100 units.
 				this.currentPlayerStatusBarFollowComponent.offsetPosition = Vector3.up * 100f;
