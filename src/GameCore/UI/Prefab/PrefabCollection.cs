@@ -58,7 +58,8 @@ namespace GameCore.UI.Prefab
                 {
                     T t = obj.GetComponent<T>();
 
-                    if (t != null)
+                    // Compared as an engine object: the editor returns a stand-in for a missing component.
+                    if ((t as Object) != null)
                     {
                         instance.collection_types.Add(idType, obj);
 
