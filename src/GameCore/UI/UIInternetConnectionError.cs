@@ -98,6 +98,8 @@ namespace GameCore.UI
                         }
                     }
                 }
+                // Ends the request, also one abandoned after the timeout.
+                downloader.Dispose();
                 // Until the first version is known polls come every 0.5 seconds, during errors
                 // every 2, otherwise every 20.
                 if (lastVersion < 0)
