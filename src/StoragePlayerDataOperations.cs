@@ -420,8 +420,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
     public static int GetTotalRank()
     {
         // Sum of ranks over every stored character.
-        var total = StoragePlayerData.inst.dictionaryCharacters.Sum(val => val.Value.rank);
-        return total;
+        return StoragePlayerData.inst.dictionaryCharacters.Sum(val => val.Value.rank);
     }
 
     public static int GetCharExp(int characterId)

@@ -133,9 +133,7 @@ namespace ResourceCollection
         {
             var name = GetAvatarName(num);
 
-            var avatarTex = Resources.Load<Sprite>(mainDirrectory + "/" + name);
-
-            return avatarTex;
+            return Resources.Load<Sprite>(mainDirrectory + "/" + name);
         }
 
         /// <summary>

@@ -60,8 +60,7 @@ namespace GameCore.Net
         {
             if(CanBeQueued(key))
             {                
-                QueueWWW obj = new QueueWWW(key, url, form);                
-                return obj;
+                return new QueueWWW(key, url, form);
             }
             
             // Returns null while a request with the same key is younger than 5 s; callers must

@@ -38,8 +38,7 @@ namespace GameCore.Tools
             // subtracting it turns server timestamps into local wall time.
             int deltaValue = ServerTime - GetTimestampFromDateTime(System.DateTime.Now);
 
-            DateTime dt = GetDateTimeFromTimestamp((int)timestamp).Subtract(TimeSpan.FromSeconds(deltaValue));
-            return dt;
+            return GetDateTimeFromTimestamp(timestamp).Subtract(TimeSpan.FromSeconds(deltaValue));
         }
 
         /// <summary>
