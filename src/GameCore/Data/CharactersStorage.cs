@@ -429,7 +429,7 @@ namespace GameCore.Data
 
         public static JSONNode LoadJSON(string path)
         {
-            TextAsset text = Resources.Load<TextAsset>(path) as TextAsset;
+            TextAsset text = Resources.Load<TextAsset>(path);
             if (text != null)
             {
                 string str = text.ToString();
@@ -586,7 +586,7 @@ namespace GameCore.Data
 
         public void PrepareCharactersInDictionary()
         {
-            List<int> listOfCharacters = Enumerable.ToList(CharactersStorage.Characters.Keys);
+            List<int> listOfCharacters = CharactersStorage.Characters.Keys.ToList();
 
             foreach (var item in listOfCharacters)
             {

@@ -126,13 +126,13 @@ namespace GameCore.Data
                 // 60.
                 cameraDistance.value = GetModifier("cameraDistance", 45f);
             });
-            screamStream.Listen(new Action<Scream>(val =>
+            screamStream.Listen(val =>
             {
                 // Effects add to the base multiplier of 1, so a chance of 0.3 with a +0.5
                 // "fear.chance" effect rolls at 0.45.
                 float curChance = val.chance * GetModifier(val.type + ".chance", 1f);
                 val.success = GameLogic.random.RollWithChance(curChance);
-            }));
+            });
         }
 
         public string GetUniqueID()
@@ -669,7 +669,7 @@ namespace GameCore.Data
 			{
 				RewardsController.survivalPlayersHealed ++;
 				RewardsController.survivalExpGained += reward;
-				ourPlayerObject.expStream.Send((int)reward, true);
+				ourPlayerObject.expStream.Send(reward, true);
 			}
 		}
 		
@@ -694,7 +694,7 @@ namespace GameCore.Data
 			{
 				RewardsController.survivalPlayersSaved ++;
 				RewardsController.survivalExpGained += reward;
-				ourPlayerObject.expStream.Send((int)reward, true);
+				ourPlayerObject.expStream.Send(reward, true);
 			}
 		}
 		
