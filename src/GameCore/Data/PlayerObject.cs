@@ -662,7 +662,7 @@ namespace GameCore.Data
 
 		private void FinishHealing()
 		{
-			var reward = PlayerRewardFinishing.GetRewardValue(50f, this);
+			var reward = PlayerRewardFinishing.GetRewardValue(RewardsController.expForHeal, this);
 			// Rewards go only to the local player, and only when the healed player is someone
 			// else.
 			if (!isOurPlayerObject && PlayerRewardFinishing.CheckState(ourPlayerObject, this))
@@ -689,7 +689,7 @@ namespace GameCore.Data
 		
 		private void FinishSaving()
 		{
-			var reward = PlayerRewardFinishing.GetRewardValue(50f, this);
+			var reward = PlayerRewardFinishing.GetRewardValue(RewardsController.expForFree, this);
 			if (!isOurPlayerObject && PlayerRewardFinishing.CheckState(ourPlayerObject, this))
 			{
 				RewardsController.survivalPlayersSaved ++;

@@ -159,17 +159,17 @@ namespace GameCore.Data
             {
                 // Resets the total, so calling Recalculate twice does not double the reward.
                 totalRewardExp      = 0;
-                totalRewardExp      += maniakHitCount * 50;
-                totalRewardExp      += maniakCatchCount * 50;
+                totalRewardExp      += maniakHitCount * expForManiakHit;
+                totalRewardExp      += maniakCatchCount * expForManiakCatch;
 
                 // Every survivor who did not escape counts as killed. For example, 1 escaped gives
                 // 3 kills, worth 300.
                 maniakKillCount     = 4 - escapedPlayersCount;
-                totalRewardExp      += maniakKillCount * 100;
+                totalRewardExp      += maniakKillCount * expForManiakKilled;
 
                 totalRewardExp      += maniakDoorCount * expForManiakDoor;
 
-                totalRewardExp      += maniakGeneratorCount * 50;
+                totalRewardExp      += maniakGeneratorCount * expForManiakGenerator;
 
                 // A full win (nobody escaped) adds 250 and one heart energy.
                 if (escapedPlayersCount == 0)

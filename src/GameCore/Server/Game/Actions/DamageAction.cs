@@ -22,7 +22,7 @@ namespace GameCore.Server.Game.Actions
                     target.ResetCalculationHeal();
                     target.ResetCalculationFree();
                     GameCore.Data.RewardsController.maniakHitCount++;
-                    player.expStream.Send(50, false);
+                    player.expStream.Send(RewardsController.expForManiakHit, false);
                     // A powered hit sets Wounded and is then processed again as a plain hit, which
                     // lands in the Wounded case and stuns. The hit count and exp are counted only
                     // once.
@@ -71,7 +71,7 @@ namespace GameCore.Server.Game.Actions
                     if (target.isOurPlayerObject)
                         global::Net.StatisticRequest.Send(global::Net.StatRequestType.HitMan);
                     GameCore.Data.RewardsController.maniakCatchCount++;
-                    player.expStream.Send(50, false);
+                    player.expStream.Send(RewardsController.expForManiakCatch, false);
                     break;
 			}
 		}
