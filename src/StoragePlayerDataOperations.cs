@@ -32,7 +32,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
             StoragePlayerData.inst.dictionaryCharacters[characterId].skillLevels[i] = 0;
         }
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < StoragePlayerData.maxSkillSlots; i++)
         {
             SetSkillAnchor(characterId, i, -1);
         }
@@ -42,7 +42,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
         // The statistic is sent even when the level is already at the cap of 100; only the
         // increment and the save are skipped.
         StatisticRequest.Send(StatRequestType.LevelUp, characterId);
-        if (GetCharLevel(characterId) >= 100)
+        if (GetCharLevel(characterId) >= StoragePlayerData.maxlevel)
             return;
 
         SetCharLevel(characterId, GetCharLevel(characterId) + 1);
@@ -62,7 +62,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
         {
             int curLevel = GetCharLevel(characterId);
             // At the cap the loop ends and any leftover exp is discarded.
-            if (curLevel >= 100)
+            if (curLevel >= StoragePlayerData.maxlevel)
                 break;
 
             int nextLevelExp = CharactersStorage.LevelExperience.ContainsKey(curLevel + 1) ? CharactersStorage.LevelExperience[curLevel + 1] : Int32.MaxValue;
@@ -89,12 +89,12 @@ public class StoragePlayerDataOperations : MonoBehaviour
 
         // Points run from 0 to 3, and the fourth gain rolls over to 1 in the next rank. Example:
         // rank 2 with 3 points becomes rank 3 with 1 point. Rank 9 with 3 points is the ceiling.
-        if (curRank >= 9 && curRankPoints >= 3)
+        if (curRank >= StoragePlayerData.maxrank && curRankPoints >= StoragePlayerData.maxrankpoints)
             return;
         curRankPoints++;
-        if (curRankPoints > 3)
+        if (curRankPoints > StoragePlayerData.maxrankpoints)
         {
-            curRankPoints -= 3;
+            curRankPoints -= StoragePlayerData.maxrankpoints;
             curRank++;
             SetCharRank(characterId, curRank);
         }
@@ -108,7 +108,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
 
 
         // isMinimalRank is set only at rank 1 with 0 points and is cleared on every other call.
-        if (curRank <= 1 && curRankPoints <= 0)
+        if (curRank <= StoragePlayerData.minrank && curRankPoints <= StoragePlayerData.minrankpoints)
         {
             StoragePlayerData.isMinimalRank = true;
             return;
@@ -162,7 +162,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
         if (skillPoint < needToUpgradeOnLevel + 1)
             return;
 
-        if (needToUpgradeOnLevel >= 3)
+        if (needToUpgradeOnLevel >= StoragePlayerData.maxSkillLvl)
             return;
 
         SetSkillLevel(characterId, skillPos, needToUpgradeOnLevel + 1);
@@ -181,7 +181,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
         }
         else
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoragePlayerData.maxSkillSlots; i++)
             {
                 if (i == anchorId)
                     continue;
@@ -204,7 +204,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
     public static void AddInventoryItem(string itemId, float usefull)
     {
         int emptySlot = -1;
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < StoragePlayerData.inventorySlotsCount; i++)
         {
             string tag = GetInventoryItem_Id(i);
             if (emptySlot < 0 && string.IsNullOrEmpty(tag))
@@ -226,14 +226,14 @@ public class StoragePlayerDataOperations : MonoBehaviour
         // character's three item anchors are cleared, and the inventory is untouched.
         if (characterId < 0)
         {
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < StoragePlayerData.inventorySlotsCount; i++)
             {
                 SetInventoryItem(i, null, -1, 0);
             }
         }
         else
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoragePlayerData.maxItemSlots; i++)
             {
                 SetItemAnchor(characterId, i, null, 0);
             }
@@ -308,7 +308,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
         {
             bool haveEmptySlot = false;
 
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < StoragePlayerData.inventorySlotsCount; i++)
             {
                 if (string.IsNullOrEmpty(GetInventoryItem_Id(i)))
                 {
@@ -382,7 +382,7 @@ public class StoragePlayerDataOperations : MonoBehaviour
             if (skillPoint < needToUpgradeOnLevel + 1)
                 continue;
 
-            if (needToUpgradeOnLevel >= 3)
+            if (needToUpgradeOnLevel >= StoragePlayerData.maxSkillLvl)
                 continue;
 
             return true;

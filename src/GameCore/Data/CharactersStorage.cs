@@ -474,9 +474,9 @@ namespace GameCore.Data
         public int selectedManiak = 0;
 
 
-        public string[] inventoryItem = new string[16];
-        public int[] inventoryItemCount = new int[16];
-        public float[] inventoryItemUsefullProgress = new float[16];
+        public string[] inventoryItem = new string[inventorySlotsCount];
+        public int[] inventoryItemCount = new int[inventorySlotsCount];
+        public float[] inventoryItemUsefullProgress = new float[inventorySlotsCount];
         public int gold = startGold;
         public Dictionary<int, StoragePlayerData_Character> dictionaryCharacters;
 
@@ -680,9 +680,9 @@ namespace GameCore.Data
         {
             id = idValue;
 
-            itemSlots = new string[3];
-            itemSlotsUsefull = new float[3];
-            skillSlots = new int[3];
+            itemSlots = new string[StoragePlayerData.maxItemSlots];
+            itemSlotsUsefull = new float[StoragePlayerData.maxItemSlots];
+            skillSlots = new int[StoragePlayerData.maxSkillSlots];
 
             for (int i = 0; i < StoragePlayerData.maxItemSlots; i++)
             {

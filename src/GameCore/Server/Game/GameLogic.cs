@@ -344,7 +344,7 @@ namespace GameCore.Server.Game
 
             // Survivors get three item slots. SaveItemsToInventory writes slot i back to
             // itemSlots[i], so the slot and saved arrays line up by index.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoragePlayerData.maxItemSlots; i++)
             {
                 player.slots.Add(new Cell<BaseItem>());
             }
