@@ -7,7 +7,7 @@ namespace GameCore.Server.Game.Actions
 {
     public static class HealAction
     {
-        public static Dictionary<PlayerObject, float> dictUserRepairGenerators = new Dictionary<PlayerObject, float>();
+        public static Dictionary<PlayerObject, float> dictUserUseAction = new Dictionary<PlayerObject, float>();
         /// <summary>
         /// Records when a player last used the action. CheckUserUseAction treats them as still
         /// acting for 0.5 s afterwards, so callers must record again within that window. Entries
@@ -15,17 +15,17 @@ namespace GameCore.Server.Game.Actions
         /// </summary>
         public static void UserUseAction(PlayerObject target)
         {
-            if (dictUserRepairGenerators.ContainsKey(target))
-                dictUserRepairGenerators[target] = Time.realtimeSinceStartup;
+            if (dictUserUseAction.ContainsKey(target))
+                dictUserUseAction[target] = Time.realtimeSinceStartup;
             else
-                dictUserRepairGenerators.Add(target, Time.realtimeSinceStartup);
+                dictUserUseAction.Add(target, Time.realtimeSinceStartup);
         }
         public static bool CheckUserUseAction(PlayerObject target)
         {
-            if (!dictUserRepairGenerators.ContainsKey(target))
+            if (!dictUserUseAction.ContainsKey(target))
                 return false;
 
-            return (Time.realtimeSinceStartup - dictUserRepairGenerators[target] < 0.5f);
+            return (Time.realtimeSinceStartup - dictUserUseAction[target] < 0.5f);
         }
 
         public static void Step(PlayerObject target)
