@@ -183,9 +183,9 @@ public class HeartEnergyRegeneration : MonoBehaviour
     /// </summary>
     public static int GetLastTimeStampReal()
     {
-        int timeLeft = (int)(Time.realtimeSinceStartup - lastTimeStampApplicationTime);
+        int timePassed = (int)(Time.realtimeSinceStartup - lastTimeStampApplicationTime);
 
-        return lastTimeStamp + timeLeft;
+        return lastTimeStamp + timePassed;
     }
 
     public static bool CheckLabelInTimerList(UILabel l)
