@@ -293,17 +293,17 @@ public class HeartEnergyRegeneration : MonoBehaviour
                         // Strips a fixed 8-character prefix and the final character from the
                         // response before parsing; responses shorter than 9 characters throw here.
                         string text = downloader.text.Substring(8, downloader.text.Length - 9);
-                        long longOnline = 0;
-                        long.TryParse(text, out longOnline);
+                        long serverTimeStamp = 0;
+                        long.TryParse(text, out serverTimeStamp);
                         // A failed parse leaves 0, so nothing is updated and the old timestamp
                         // stays in use.
-                        if (longOnline > 0)
+                        if (serverTimeStamp > 0)
                         {
-                            StoragePlayerData.inst.UpdateRegeneration(longOnline);
+                            StoragePlayerData.inst.UpdateRegeneration(serverTimeStamp);
 
                             // Both values are set together so GetLastTimeStampReal extrapolates
                             // from the new sync point.
-                            lastTimeStamp = (int)longOnline;
+                            lastTimeStamp = (int)serverTimeStamp;
                             lastTimeStampApplicationTime = Time.realtimeSinceStartup;
                         }
                     }
