@@ -20,11 +20,11 @@ namespace GameCore.Tools.CameraFollow
             }
 
             var currentPos = transform.position;
-            var currentPos2 = target.transform.position;
+            var targetPos = target.transform.position;
 
             // Closes a fraction of the gap each step. With damping 10 and a 0.02 s step, 20% of
             // the distance is covered per step. Lerp clamps the fraction at 1.
-            transform.position = Vector3.Lerp(currentPos, currentPos2, moveDamping * Time.deltaTime);
+            transform.position = Vector3.Lerp(currentPos, targetPos, moveDamping * Time.deltaTime);
 
             if (!rotate)
             {
@@ -33,9 +33,9 @@ namespace GameCore.Tools.CameraFollow
 
             var currentAngle = transform.localEulerAngles;
             // Target yaw is the target's rotation value offset by 90 degrees.
-            var currentAngle2 = target.state.rotation.value + 90;
+            var targetAngle = target.state.rotation.value + 90;
             // LerpAngle takes the short way across the 0/360 wrap.
-            currentAngle.y = Mathf.LerpAngle(currentAngle.y, currentAngle2, rotationDamping * Time.deltaTime);
+            currentAngle.y = Mathf.LerpAngle(currentAngle.y, targetAngle, rotationDamping * Time.deltaTime);
 
             transform.localEulerAngles = currentAngle;
         }
