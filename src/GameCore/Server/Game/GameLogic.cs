@@ -536,15 +536,15 @@ namespace GameCore.Server.Game
             {
                 // Without one, a random direction is tried again and again until the point 1.2
                 // units away can be seen from the drop position.
-                bool collected = false;
-                while(!collected)
+                bool placed = false;
+                while(!placed)
                 {
                     int angle = random.GetRandomFromRange(360);
                     drop.move = Point.FromAngle (angle) * 1.2f;
 
                     if(GeomUtils.VisibilityRaycast(drop.position, drop.GetPosition(), -1f))
                     {
-                        collected = true;
+                        placed = true;
                     }
                 }
             }
@@ -568,15 +568,15 @@ namespace GameCore.Server.Game
             }
             else
             {
-                bool collected = false;
-                while(!collected)
+                bool placed = false;
+                while(!placed)
                 {
                     int angle = random.GetRandomFromRange(360);
                     drop.move = Point.FromAngle (angle) * 1.2f;
 
                     if(GeomUtils.VisibilityRaycast(drop.position, drop.GetPosition(), -1f))
                     {
-                        collected = true;
+                        placed = true;
                     }
                 }
             }
