@@ -226,10 +226,10 @@ namespace GameCore.Tools
         /// </summary>
         public static string CutStringForLabel(UILabel label, string str)
         {
-            var tempText = label.overflowMethod;
+            var oldOverflow = label.overflowMethod;
             //если строка перенесена по ресайзу - вырезаем часть
-            if(tempText != UILabel.Overflow.ResizeFreely &&
-               tempText != UILabel.Overflow.ResizeHeight &&
+            if(oldOverflow != UILabel.Overflow.ResizeFreely &&
+               oldOverflow != UILabel.Overflow.ResizeHeight &&
                label.width > 0)
             {
                 string oldText = label.text;
@@ -253,7 +253,7 @@ namespace GameCore.Tools
                     else {break;}
                 }
 
-                label.overflowMethod = tempText;
+                label.overflowMethod = oldOverflow;
                 label.width = w;
                 label.height = h;
                 label.text = oldText;
