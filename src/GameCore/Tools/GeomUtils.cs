@@ -58,9 +58,9 @@ namespace GameCore.Tools
             // Players are tested head to head. If either head is missing, the result is false.
             if (target is PlayerObject) {
                 var head = AnimationController.GetHead(player);
-                var head2 = AnimationController.GetHead(target);
+                var targetHead = AnimationController.GetHead(target);
 
-                return head != null && head2 != null && VisibilityRaycast(head.transform.position, head2.transform.position, distanceLimit, layers);
+                return head != null && targetHead != null && VisibilityRaycast(head.transform.position, targetHead.transform.position, distanceLimit, layers);
             }
             return VisibilityRaycast(player.GetPosition(), target.GetPosition(), distanceLimit, layers);
         }
