@@ -464,7 +464,7 @@ namespace GameCore.Data
 				}
 				else
 				{
-					float dmp = valueCell.value;
+					float oldValue = valueCell.value;
 					valueCell.value += div;		
 
 					if (dictProgress.Count > 0)
@@ -472,7 +472,7 @@ namespace GameCore.Data
 						foreach (var item in dictProgress.Keys.ToList())
 						{
 							// For example, going from 0.8 to 0.4 halves each helper's share.
-							dictProgress[item] = dictProgress[item] * valueCell.value / dmp;
+							dictProgress[item] = dictProgress[item] * valueCell.value / oldValue;
 						}
 					}
 				}
