@@ -267,10 +267,10 @@ namespace GameCore.Data
 
                 EnumUtil.GetValues<AIRole>().ToList().ForEach(aiRole =>
                 {
-                    string key2 = aiRole.ToString("G");
-                    if (action[key2] != null)
+                    string roleKey = aiRole.ToString("G");
+                    if (action[roleKey] != null)
                     {
-                        act.AddRole(key2, action);
+                        act.AddRole(roleKey, action);
                     }
                 });
             });
