@@ -18,9 +18,9 @@ namespace GameCore.Data.Pools
             // Until Lock is called, repeated calls return the same free instance.
             for (int i = 0, count = pool.Count; i < count; i++)
             {
-                var tmp = pool[i];
-                if (!tmp.inUse)
-                    return tmp;
+                var pooled = pool[i];
+                if (!pooled.inUse)
+                    return pooled;
             }
             var newT = new T();
             newT.Init();
