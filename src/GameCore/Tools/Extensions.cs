@@ -38,11 +38,11 @@ namespace GameCore.Tools
 
             for (var i = 0; i < count; i++)
             {
-                var obj = list[i];
+                var element = list[i];
 
-                if (compareFunc == null || compareFunc(obj))
+                if (compareFunc == null || compareFunc(element))
                 {
-                    return obj;
+                    return element;
                 }
             }
 
