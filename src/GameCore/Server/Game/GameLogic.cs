@@ -416,10 +416,10 @@ namespace GameCore.Server.Game
                 }
 
                 ItemData data = CharactersStorage.Items[item];
-                BaseItem obj = ItemFactory.CreateItem(data);
-                obj.amount.value = player.state.character.itemSlotsUsefull[i];
+                BaseItem baseItem = ItemFactory.CreateItem(data);
+                baseItem.amount.value = player.state.character.itemSlotsUsefull[i];
 
-                ItemProcessor.AddItem(player, obj);
+                ItemProcessor.AddItem(player, baseItem);
                 // The saved slot is emptied once its item is handed to the player, so the item
                 // only comes back through SaveItemsToInventory.
                 player.state.character.itemSlots[i] = null;
