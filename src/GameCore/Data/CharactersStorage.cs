@@ -235,13 +235,13 @@ namespace GameCore.Data
         {
             node["Actions"].Children.ToList().ForEach(act =>
             {
-                AIAction a = new AIAction();
-                a.Action = act["Action"];
-                a.Class = act["Class"];
-                a.Target = act["Target"];
-                a.State = act["State"];
+                AIAction aiAction = new AIAction();
+                aiAction.Action = act["Action"];
+                aiAction.Class = act["Class"];
+                aiAction.Target = act["Target"];
+                aiAction.State = act["State"];
 
-                aiActions.Add(a.Action, a);
+                aiActions.Add(aiAction.Action, aiAction);
             });
         }
 
