@@ -41,7 +41,7 @@ namespace GameCore.Common.Game.Abilities
             if (door.hp.value <= 0)
             {
                 RewardsController.maniakDoorCount++;
-                carrier.expStream.Send(20, false);
+                carrier.expStream.Send(RewardsController.expForManiakDoor, false);
             }
         }
 

@@ -45,7 +45,7 @@ namespace GameCore.Common.Game.Abilities
             {
                 generator.Explode();
                 RewardsController.maniakGeneratorCount++;
-                carrier.expStream.Send(50, false);
+                carrier.expStream.Send(RewardsController.expForManiakGenerator, false);
             }
         }
 

@@ -52,7 +52,7 @@ namespace GameCore.Common.Game.Abilities
                 generator.Explode();
                 generator.ResetRepairingState();
                 RewardsController.maniakGeneratorCount++;
-                carrier.expStream.Send(50, false);
+                carrier.expStream.Send(RewardsController.expForManiakGenerator, false);
             }
         }
 
