@@ -377,10 +377,10 @@ namespace GameCore.Common.Game.Skills
             {
                 // The dropped item is picked at random from the hit player's filled slots; with
                 // none filled no item is dropped.
-                var carriedSlot = val.slots.Where(slot=>slot.value != null).Select(slot=>slot.value).Random();
-                if (carriedSlot != null)
+                var carriedItem = val.slots.Where(slot=>slot.value != null).Select(slot=>slot.value).Random();
+                if (carriedItem != null)
                 {
-                    ActionManager.Input(val, ActionManager.PlayerAction.DropItem, carriedSlot);
+                    ActionManager.Input(val, ActionManager.PlayerAction.DropItem, carriedItem);
                 }
                 // BrokenLegsEffect is only added when the player doesn't already have one, so hits
                 // don't stack it.
