@@ -193,7 +193,7 @@ namespace GameCore.Common.Game.Skills
     public class Assistance : BaseSkill
     {
         public float woundedSpeed;
-        FloatCell _value;
+        FloatCell _speedBonus;
 
         public Assistance(SkillData data) : base(data)
         {
@@ -201,7 +201,7 @@ namespace GameCore.Common.Game.Skills
 
         protected override void Process()
         {
-            _value = new FloatCell();
+            _speedBonus = new FloatCell();
             // The listener stays subscribed for good and edits wounded steps in place, setting
             // them to last 2.5s, so the carrier can see them.
             Level.instance.steps.Listen(step =>
@@ -214,9 +214,9 @@ namespace GameCore.Common.Game.Skills
             {
                 // The speed bonus counts only while at least one survivor is wounded, and the
                 // shared cell updates the effect when that count changes.
-                _value.value = val <= 0 ? 0f : woundedSpeed;
+                _speedBonus.value = val <= 0 ? 0f : woundedSpeed;
             });
-            Effects.EffectProcessor.ApplyEffect(this.carrier, new Effects.SpeedModifyEffect(_value, new[] { "normal" }));
+            Effects.EffectProcessor.ApplyEffect(this.carrier, new Effects.SpeedModifyEffect(_speedBonus, new[] { "normal" }));
         }
     }
 
