@@ -57,17 +57,17 @@ namespace GameCore.Common.Game.Effects
         internal virtual void Apply() { }
         internal virtual void Revoke() { }
 
-        internal void Start(float value, float delay)
+        internal void Start(float duration, float delay)
         {
             if (active)
             {
                 return;
             }
 
-            duration += value;
+            this.duration += duration;
             // Endless effects ignore Step, so Apply is never called for them and they end only
             // through Cancel.
-            endless = duration <= 0f;
+            endless = this.duration <= 0f;
             this.delay += delay;
             timerDisposable = GameLogic.gameTimer.time.diff.Listen(Step, Priority.Normal);
             active = true;
