@@ -299,7 +299,7 @@ namespace GameCore.Common.Game.Skills
         {
             // Each use takes one off uses; when it reaches zero, the skill stops listening and
             // drops its hold on the ability.
-            if ((this.uses -= 1f) > 0)
+            if (--this.uses > 0)
             {
                 return;
             }
