@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class ParticleEffect: MonoBehaviour
 {
-    public static TwoKeyDictionary<CharController, string, ParticleEffect> d = new TwoKeyDictionary<CharController, string, ParticleEffect>();
+    public static TwoKeyDictionary<CharController, string, ParticleEffect> dictOfEffects = new TwoKeyDictionary<CharController, string, ParticleEffect>();
     private float timeToFinish = 0;
 
     public List<ParticleSystem> listOfEffects = new List<ParticleSystem>();
@@ -23,7 +23,7 @@ public class ParticleEffect: MonoBehaviour
             return;
         }
 
-        if(!d.ContainsKey(chControl) || !d[chControl].ContainsKey(prefabTag))
+        if(!dictOfEffects.ContainsKey(chControl) || !dictOfEffects[chControl].ContainsKey(prefabTag))
         {
             GameObject go = null;
 
@@ -36,19 +36,19 @@ public class ParticleEffect: MonoBehaviour
             go.transform.localEulerAngles = Vector3.zero;
             go.transform.localScale = Vector3.one;
 
-            if(!d.ContainsKey(chControl))
+            if(!dictOfEffects.ContainsKey(chControl))
             {
-                d.Add(chControl, new Dictionary<string, ParticleEffect>());
+                dictOfEffects.Add(chControl, new Dictionary<string, ParticleEffect>());
             }
-            d[chControl].Add(prefabTag, go.transform.GetComponent<ParticleEffect>());
+            dictOfEffects[chControl].Add(prefabTag, go.transform.GetComponent<ParticleEffect>());
         }
 
-        ReactiveUI.SetActiveSafe(d[chControl][prefabTag].gameObject, true);
+        ReactiveUI.SetActiveSafe(dictOfEffects[chControl][prefabTag].gameObject, true);
 
         if(!setAsCharChild)
-            d[chControl][prefabTag].transform.localPosition = chControl.transform.localPosition;
+            dictOfEffects[chControl][prefabTag].transform.localPosition = chControl.transform.localPosition;
 
-        foreach(var e in d[chControl][prefabTag].listOfEffects)
+        foreach(var e in dictOfEffects[chControl][prefabTag].listOfEffects)
         {
             if(isActive)
             {
@@ -63,18 +63,18 @@ public class ParticleEffect: MonoBehaviour
 
             e.enableEmission = isActive;
         }
-        d[chControl][prefabTag].timeToFinish = 0.2f;
+        dictOfEffects[chControl][prefabTag].timeToFinish = 0.2f;
     }
 
     public static void EffectForceDisable(CharController chControl, string prefabTag, float timer = 0)
     {
-        if(!d.ContainsKey(chControl) || !d[chControl].ContainsKey(prefabTag))
+        if(!dictOfEffects.ContainsKey(chControl) || !dictOfEffects[chControl].ContainsKey(prefabTag))
         {
             return;
         }
 
         // Delayed by name through Invoke; renaming ForceDisable breaks this silently.
-        d[chControl][prefabTag].Invoke("ForceDisable", timer);
+        dictOfEffects[chControl][prefabTag].Invoke("ForceDisable", timer);
     }
 
     private void Update()
