@@ -79,11 +79,11 @@ public class AIBaseAction {
     /// <summary>
     /// Инциализация поведения
     /// </summary>
-    /// <param name="player">Контроллер привязанный к поведению</param>
-    public virtual void Init(AIController player) {
+    /// <param name="controller">Контроллер привязанный к поведению</param>
+    public virtual void Init(AIController controller) {
         // Every member that reads player or controller state goes through this field, so Init must
         // run before Check, Prepare or Process.
-        controller = player;
+        this.controller = controller;
     }
 
     /// <summary>

@@ -21,8 +21,8 @@ public class AI_PursuitSurvivor : AI_Move {
     /// </summary>
     public override bool finished => base.finished || _unseenEscapeTime <= 0;
 
-    public override void Init(AIController player) {
-        base.Init(player);
+    public override void Init(AIController controller) {
+        base.Init(controller);
 
         // Repaths every 0.3 s instead of 0.5 s to keep up with a fleeing survivor.
         repathTime = .3f;

@@ -25,8 +25,8 @@ public class AI_EscapeManiac : AI_Move {
 
     public override bool finished => base.finished || _unseenEscapeTime <= 0;
 
-    public override void Init(AIController player) {
-        base.Init(player);
+    public override void Init(AIController controller) {
+        base.Init(controller);
 
         // Repaths faster so the flee route follows the hunter.
         repathTime = .3f;
