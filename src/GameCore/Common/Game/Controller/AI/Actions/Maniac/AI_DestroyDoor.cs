@@ -26,9 +26,9 @@ public class AI_DestroyDoor : AI_AbilityPath {
     protected override bool CheckTarget(IMapObject target) {
         // Distance is checked first so that far-off doors are never tested for visibility.
         if (target == null || player.Distance(target) > distance) return false;
-        var doors = (Door)target;
+        var door = (Door)target;
 
-        return base.CheckTarget(doors) && doors.hp.value > 0 && !doors.opened;
+        return base.CheckTarget(door) && door.hp.value > 0 && !door.opened;
     }
 }
 }
