@@ -8,8 +8,8 @@ namespace GameCore.Common.Game.Controller.AI.Actions.Common {
 public class AI_CheckNotification : AI_Move {
     protected override IMapObject GetTarget() {
         // Picks the first notification whose delay has run out and which has not yet expired.
-        MinimapNotification val = controller.notifications.FirstMatch(CheckNotification);
-        return val == null ? null : val.target;
+        MinimapNotification notification = controller.notifications.FirstMatch(CheckNotification);
+        return notification == null ? null : notification.target;
     }
 
     private bool CheckNotification(MinimapNotification notif) {
