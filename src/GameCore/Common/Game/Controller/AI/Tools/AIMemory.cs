@@ -107,20 +107,20 @@ namespace GameCore.Common.Game.Controller.AI.Tools
             // elapsed time.
             updateTime = 0.5f;
 
-            var cellCount = memory.Count;
-            for (var i=0; i<cellCount; ++i)
+            var count = memory.Count;
+            for (var i=0; i<count; ++i)
             {
                 FillCell(memory[i], point);
             }
 
-            cellCount = GameLogic.objects.Count;
-            for (var i = 0; i < cellCount; ++i)
+            count = GameLogic.objects.Count;
+            for (var i = 0; i < count; ++i)
             {
                 FillObject(GameLogic.objects[i], point);
             }
             
-            cellCount = GameLogic.players.Count;
-            for (var i = 0; i < cellCount; ++i)
+            count = GameLogic.players.Count;
+            for (var i = 0; i < count; ++i)
             {
                 FillPlayer(GameLogic.players[i], point);
             }
