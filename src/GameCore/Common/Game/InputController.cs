@@ -87,9 +87,9 @@ namespace GameCore.Common.Game
             {
                 var point = GeomUtils.ConvertTopDownTo2D(hit.point);
 
-                var input2 = controller.Input(point);
+                var accepted = controller.Input(point);
                 continuous = true;
-                if (input2)
+                if (accepted)
                 {
                     // Once the controller accepts a press, the rest of that press is ignored.
                     ignoreInputs = true;
