@@ -215,17 +215,17 @@ namespace GameCore.Common
             {
                 var obj = root.transform.GetChild(i).gameObject;
 
-                var assignableFrom1 = obj.GetComponent<UIRootNode>() as MonoBehaviour;
-                var assignableFrom2 = obj.GetComponent<UIPopUpWindow>() as MonoBehaviour;
+                var rootNode = obj.GetComponent<UIRootNode>() as MonoBehaviour;
+                var popUpWindow = obj.GetComponent<UIPopUpWindow>() as MonoBehaviour;
 
-                if (assignableFrom1 != null)
+                if (rootNode != null)
                 {
-                    Register(assignableFrom1);
+                    Register(rootNode);
                 }
 
-                if (assignableFrom2 != null)
+                if (popUpWindow != null)
                 {
-                    RegisterPopUp(assignableFrom2);
+                    RegisterPopUp(popUpWindow);
                 }
             }
         }
