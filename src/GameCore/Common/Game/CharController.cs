@@ -231,10 +231,10 @@ namespace GameCore.Common.Game
 		/// </summary>
 		private void CheckEffect<T>(UIMapEffectsIcons.EffectType effectType)
 		{
-			var s = playerObject.effects.OfType<T>().FirstOrDefault();
-			if(s != null)
+			var effect = playerObject.effects.OfType<T>().FirstOrDefault();
+			if(effect != null)
 			{
-				UIMapEffectsIcons.inst.Show(effectType, (s as BaseEffect).duration);
+				UIMapEffectsIcons.inst.Show(effectType, (effect as BaseEffect).duration);
 			}
 			else
 			{
