@@ -162,8 +162,8 @@ public class Level : MonoBehaviour
 				{
 					if (drops.ContainsKey(drop))
 					{
-						DropView item = drops[drop];
-						Destroy(item.gameObject);
+						DropView view = drops[drop];
+						Destroy(view.gameObject);
 						drops.Remove(drop);
 						// The view is removed before CollectDrop, and only if it is still listed,
 						// so a drop is collected at most once here.
