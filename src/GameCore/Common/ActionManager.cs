@@ -64,16 +64,16 @@ namespace GameCore.Common
         /// </summary>
         private void Awake()
         {
-            if (this.is_awaked)
+            if (is_awaked)
             {
                 return;
             }
-            this.is_awaked = true;
+            is_awaked = true;
             manager = this;
             // AddMissingComponent adds these only if absent, so repeated setup never duplicates
             // the regeneration or back-button handlers.
-            NGUITools.AddMissingComponent<HeartEnergyRegeneration>(base.gameObject);
-            NGUITools.AddMissingComponent<BackButtonAction>(base.gameObject);
+            NGUITools.AddMissingComponent<HeartEnergyRegeneration>(gameObject);
+            NGUITools.AddMissingComponent<BackButtonAction>(gameObject);
         }
 
         /// <summary>
