@@ -19,7 +19,7 @@ namespace GameCore.Common
 
         public static void Write(string text)
         {
-            if (!(is_write))
+            if (!is_write)
             {
                 return;
             }
@@ -28,7 +28,7 @@ namespace GameCore.Common
 
         public static void Write(string format, params object[] parameters)
         {
-            if (!(is_write))
+            if (!is_write)
             {
                 return;
             }
@@ -74,7 +74,7 @@ namespace GameCore.Common
         /// </summary>
         public static void WriteError(string text)
         {
-            if (!(is_write))
+            if (!is_write)
             {
                 return;
             }
@@ -87,7 +87,7 @@ namespace GameCore.Common
 
         public static void WriteError(string format, params object[] parameters)
         {
-            if (!(is_write))
+            if (!is_write)
             {
                 return;
             }
