@@ -234,9 +234,9 @@ namespace GameCore.Common.AudioSystem
                 {
                     AudioClip clip = null;
                     // A single variant uses the bare name; several use name1..nameN.
-                    String s2 = name + ((variants > 1) ? (n + 1).ToString() : String.Empty);
+                    String clipName = name + ((variants > 1) ? (n + 1).ToString() : String.Empty);
 
-                    clip = Resources.Load<AudioClip>(strResFolder + s2);
+                    clip = Resources.Load<AudioClip>(strResFolder + clipName);
 
                     // Missing variant files are skipped; a name is registered only if at least one
                     // clip loaded.
