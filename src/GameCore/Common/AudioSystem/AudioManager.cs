@@ -646,7 +646,7 @@ namespace GameCore.Common.AudioSystem
             }
             // Volume falls from full at 100 units to zero at 3000, raised to the 7th power for a
             // steep drop near the listener.
-            source.volume = Mathf.Pow(MathUtils.FloatLerp(dist, minAudioDistance, maxAudioDistance, 1.0f, 0.0f), 7.0f) * additionalVolume * soundsVolumeSettings * soundsVolumeSettings;
+            source.volume = Mathf.Pow(MathUtils.FloatLerp(dist, minAudioDistance, maxAudioDistance, 1.0f, 0.0f), distanceFactor) * additionalVolume * soundsVolumeSettings * soundsVolumeSettings;
 
             // Horizontal over vertical offset gives a pan direction; the sign is flipped below the
             // pointer and the result clamped to [-1, 1].
