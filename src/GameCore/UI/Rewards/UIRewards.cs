@@ -227,7 +227,7 @@ namespace GameCore.UI.Rewards
 
 
 
-            bool winManiac = false;
+            bool isWin = false;
 
             if (isManiac)
             {
@@ -260,10 +260,9 @@ namespace GameCore.UI.Rewards
                         break;
                 }
 
-                // Despite its name, winManiac holds the local player's win for either side.
-                winManiac = RewardsController.escapedPlayersCount == 0;
+                isWin = RewardsController.escapedPlayersCount == 0;
 
-                if (winManiac)
+                if (isWin)
                 {
                     sprBackground.sprite2D = sprBackManiakWin;
                 }
@@ -326,9 +325,9 @@ namespace GameCore.UI.Rewards
                     }
                 }
 
-                winManiac = suviv_win;
+                isWin = suviv_win;
 
-                if (winManiac)
+                if (isWin)
                 {
                     sprBackground.sprite2D = sprBackSurvivalsWin;
                 }
@@ -341,7 +340,7 @@ namespace GameCore.UI.Rewards
             }
 
 
-            if (winManiac)
+            if (isWin)
             {
                 labelTitle.color        = titleColorWin;
                 labelTitleSecond.color  = titleColorWin;
@@ -358,7 +357,7 @@ namespace GameCore.UI.Rewards
 
 
             // Rank-ups are granted only on a win.
-            if (winManiac)
+            if (isWin)
             {
                 if (!StoragePlayerData.isMinimalRank)
                 {
@@ -371,7 +370,7 @@ namespace GameCore.UI.Rewards
 
             if (Level.instance.characters[PlayerObject.ourPlayerObject].state.role == Role.Survivor)
             {
-                if (winManiac)
+                if (isWin)
                 {
                     StatisticRequest.Send(2, 0);
                 }
@@ -382,7 +381,7 @@ namespace GameCore.UI.Rewards
             }
             else
             {
-                if (winManiac)
+                if (isWin)
                 {
                     StatisticRequest.Send(2, 1);
                 }
