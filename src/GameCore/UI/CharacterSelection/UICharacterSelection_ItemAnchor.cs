@@ -358,7 +358,7 @@ namespace GameCore.UI.CharacterSelection
     {
       // A drop counts within 100 units, measured in coordinates relative to the selection screen.
       return Vector3.Distance(UICharacterSelection.GetRelativeLocalPosition(this.transform),
-        UICharacterSelection.GetRelativeLocalPosition(item)) <= 100f;
+        UICharacterSelection.GetRelativeLocalPosition(item)) <= UICharacterSelection.nearDistance;
     }
 
   }

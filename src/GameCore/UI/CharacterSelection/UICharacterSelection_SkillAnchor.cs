@@ -362,7 +362,7 @@ namespace GameCore.UI.CharacterSelection
     bool IsNear(Transform item)
     {
       return Vector3.Distance(UICharacterSelection.GetRelativeLocalPosition(this.transform),
-        UICharacterSelection.GetRelativeLocalPosition(item)) <= 100f;
+        UICharacterSelection.GetRelativeLocalPosition(item)) <= UICharacterSelection.nearDistance;
     }
 
   }
