@@ -62,8 +62,6 @@ namespace GameCore.UI.CharacterSelection
         AudioManager.Play(AudioList.MenuClickError);
         if (draggedAnchor != null)
         {
-          string returnItId =
-            StoragePlayerDataOperations.GetItemAnchor(UICharacterSelection.characterSelected.charId, draggedAnchor.itemPos);
           //Бросили предмет в пустое место - возвращение предмета в инвентарь без трат
           StoragePlayerDataOperations.ReturnItemFromAnchor(UICharacterSelection.characterSelected.charId, draggedAnchor.itemPos);
         }
