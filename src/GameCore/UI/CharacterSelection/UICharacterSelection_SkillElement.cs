@@ -188,7 +188,7 @@ namespace GameCore.UI.CharacterSelection
 
         void PrepareSkillPrefab()
         {
-            GameObject goSkill = NGUITools.AddChild(this.gameObject,
+            NGUITools.AddChild(this.gameObject,
                 UICharacterSelection.instance.objPrefabSkillElement);
             ResourceCollection.MainResourcesCollection.
                 GetSkill_Icon(UICharacterSelection.characterSelected.charId,
