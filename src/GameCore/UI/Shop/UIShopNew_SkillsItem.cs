@@ -36,12 +36,12 @@ namespace GameCore.UI.Shop
 			// every other item is shown greyed out.
 			bool isUnlock = !(isSurvival && numOfChar >= 2 || !isSurvival && numOfChar >= 1);
 
-			var w = currentObjectNum % 3;
-			// The grid is three columns wide, so slot 4 gives w = 1 and h = 1: x = 0 and y = -270.
-			var h = currentObjectNum / 3;
+			var column = currentObjectNum % 3;
+			// The grid is three columns wide, so slot 4 gives column = 1 and row = 1: x = 0 and y = -270.
+			var row = currentObjectNum / 3;
 
 			// Set Position
-			transform.localPosition = Vector3.right * (w - 1) * 535.0f + Vector3.up * h * (-270.0f);
+			transform.localPosition = Vector3.right * (column - 1) * 535.0f + Vector3.up * row * (-270.0f);
 
 			if(isUnlock)
 			{
