@@ -207,11 +207,11 @@ namespace GameCore.UI.CharacterSelection
 		/// Falls back to the first frame when the stored id matches no frame, for example a stale
 		/// saved id. This needs at least one frame.
 		/// </summary>
-		public void SelectCharacter(int selectedTag)
+		public void SelectCharacter(int charId)
 		{
 			for (int i = 0; i < listOfCharFrames.Count; i++)
 			{
-				if (listOfCharFrames[i].charId == selectedTag)
+				if (listOfCharFrames[i].charId == charId)
 				{
 					SelectCharacter(listOfCharFrames[i]);
 					return;
