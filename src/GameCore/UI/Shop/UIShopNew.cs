@@ -60,7 +60,7 @@ namespace GameCore.UI.Shop
         public static void BackButtonAction()
         {
             instance.Init();
-            if (UIShopNew_Boxes.inst.panelDialog.activeSelf == true)
+            if (UIShopNew_Boxes.inst.panelDialog.activeSelf)
             {
                 UIShopNew_Boxes.inst.panelDialog.SetActiveSafe(false);
             }
