@@ -212,11 +212,11 @@ namespace GameCore.UI.MainMenu
             }
             else
             {
-                GalvaroSimpleButton rb = btn.transform.parent.Find("Lock").GetComponent<GalvaroSimpleButton>();
+                GalvaroSimpleButton lockButton = btn.transform.parent.Find("Lock").GetComponent<GalvaroSimpleButton>();
                 // Clears old handlers first so calling this more than once does not stack
                 // duplicate error tooltips on the lock.
-                rb.onClick.Clear();
-                rb.onClick.Add(new EventDelegate(() =>
+                lockButton.onClick.Clear();
+                lockButton.onClick.Add(new EventDelegate(() =>
                 {
                     AudioManager.Play(AudioList.MenuClickError);
 
