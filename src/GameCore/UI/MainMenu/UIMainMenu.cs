@@ -10,9 +10,7 @@ using UnityEngine;
 
 namespace GameCore.UI.MainMenu
 {
-    using GameCore.UI.Shop;
     using GameCore.Common.Lobby;
-    using GameCore.Data;
 
     public class UIMainMenu : MonoBehaviour, UIRootNode
     {
