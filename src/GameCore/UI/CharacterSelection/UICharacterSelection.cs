@@ -503,16 +503,16 @@ namespace GameCore.UI.CharacterSelection
 			else
 			{
 				string sName = string.Empty;
-				string sCounter = string.Empty;
+				string sDescription = string.Empty;
 				int level = 0;
 				SkillData skill = CharactersStorage.GetSkill(characterSelected.charId, UICharacterSelection_SkillElement.selectedElement.skillID);
 				if (skill != null)
 				{
 					level = StoragePlayerDataOperations.GetSkillLevel(characterSelected.charId, UICharacterSelection_SkillElement.selectedElement.skillID);
 					sName = skill.GetNameWithLevelAndActiveState(level);
-					sCounter = skill.GetDescriptionForTree(level);
+					sDescription = skill.GetDescriptionForTree(level);
 				}
-				labelSkillDescription.text = string.Format("{0}\n" + colorGraySkillDescription + "{1}", sName, sCounter);
+				labelSkillDescription.text = string.Format("{0}\n" + colorGraySkillDescription + "{1}", sName, sDescription);
 			}
 			if (characterSelected == null)
 			{
