@@ -117,7 +117,7 @@ namespace GameCore.UI.CharacterSelection
                     UIDialogs_Standart.inst.InitDialog("Недостаточно очков мастерства", 
                         "Но вы можете повысить уровень персонажа и получить дополнительные очки мастерства в магазине.", 
                         "Магазин", 
-                        new System.Action(UIShopNew.instance.OpenSkillFolderForce), 
+                        UIShopNew.instance.OpenSkillFolderForce, 
                         "Назад", null);
                 }
                 else

@@ -41,10 +41,10 @@ namespace GameCore.UI.LevelUp
 
         private void Awake()
         {
-            EventDelegate.Add(btnClose.onClick, new EventDelegate.Callback(() => {
+            EventDelegate.Add(btnClose.onClick, () => {
                 AudioManager.Play(AudioList.MenuClick);
                 Hide();
-            }));
+            });
         }
 
         public void Init(int characterId)

@@ -121,13 +121,13 @@ namespace GameCore.UI.MainMenu
             {
             }));
 
-            EventDelegate.Add(btnResetSaveFile.onClick, new EventDelegate.Callback(() =>
+            EventDelegate.Add(btnResetSaveFile.onClick, () =>
             {
                 AudioManager.Play(AudioList.MenuClick);
 
                 CharactersStorage.ForceRewriteSaveFile();
                 TooltipManager.instance.SetSpeachText(btnResetSaveFile.gameObject, "Файл сохранения сброшен", 2f, TooltipManager.BubbleDir.Up_HorizontalAuto, Vector3.up * 60f);
-            }));
+            });
 
             btnGoToShop.onClick.Add(new EventDelegate(() =>
             {
