@@ -27,23 +27,23 @@ namespace GameCore.UI.Rewards
         /// With forceX false, a value below 2 shows no multiplier text. Otherwise the value is
         /// shown as "x" followed by the count.
         /// </summary>
-        public void Init(int iconCount, int valueX, string description, int stepNum, bool forceX = true)
+        public void Init(int iconNum, int valueX, string description, int stepNum, bool forceX = true)
         {
             if (valueX < 2 && !forceX)
             {
-                Init(iconCount, string.Empty, string.Empty, description, stepNum);
+                Init(iconNum, string.Empty, string.Empty, description, stepNum);
             }
             else
             {
-                Init(iconCount, "x" + valueX, string.Empty, description, stepNum);
+                Init(iconNum, "x" + valueX, string.Empty, description, stepNum);
             }
         }
 
-        public void Init(int iconCount, string valueText, string rankText, string description, int stepNum)
+        public void Init(int iconNum, string valueText, string rankText, string description, int stepNum)
         {
             ReactiveUI.SetActiveSafe(gameObject, true);
 
-            sprIcon.sprite2D    = ResourceCollection.MainResourcesCollection.GetReward_Icon(iconCount);
+            sprIcon.sprite2D    = ResourceCollection.MainResourcesCollection.GetReward_Icon(iconNum);
             labelValue.text     = valueText;
             rankValue.text      = rankText;
 
