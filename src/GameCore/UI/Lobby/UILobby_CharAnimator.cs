@@ -114,10 +114,10 @@ void ResetPositionTweeners () {
 	labelPlayerName.UpdateNGUIText();
 	labelCharacterName.UpdateNGUIText();
 	// Slides the avatar left by half the wider label plus 40, e.g. widths 120 and 80 give 80.
-	float param = (UnityEngine.Mathf.Max(labelPlayerName.width, labelCharacterName.width)+40)/2f;
+	float slideDistance = (UnityEngine.Mathf.Max(labelPlayerName.width, labelCharacterName.width)+40)/2f;
 	
 	objAvatar.GetComponent<TweenPosition>().from = UnityEngine.Vector3.zero;
-	objAvatar.GetComponent<TweenPosition>().to = UnityEngine.Vector3.left*param;
+	objAvatar.GetComponent<TweenPosition>().to = UnityEngine.Vector3.left*slideDistance;
 }
 
 private void PrepareTween (UITweener t, float duration, float delay) {
