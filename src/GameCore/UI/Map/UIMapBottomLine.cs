@@ -90,23 +90,23 @@ namespace GameCore.UI.Map
 				if (currentPlayer.state.fear.value > 0.1f)
 				{
 					float num = 1f - currentPlayer.state.fear.value;
-					float duration = 0.25f + 1.75f * num;
-					float num2 = 1.3f + -0.19999993f * num;
+					float duration = minHeartbit + (maxHeartbit - minHeartbit) * num;
+					float amplitude = minHeartbitAmplitude + (maxHeartbitAmplitude - minHeartbitAmplitude) * num;
 					this.sprSurvivalHeartbit.GetComponent<TweenScale>().duration = duration;
-					this.sprSurvivalHeartbit.GetComponent<TweenScale>().to = Vector3.one * num2;
+					this.sprSurvivalHeartbit.GetComponent<TweenScale>().to = Vector3.one * amplitude;
 					// The beat runs up to full fear, where num is 0, but not while dead.
 					this.UpdateHeartBeat(num >= 0f && currentPlayer.state.state.value != PlayerState.Dead);
 				}
-				bool value = Level.instance.characterController.playerObject.state.isHanged.value;
+				bool isHanged = Level.instance.characterController.playerObject.state.isHanged.value;
 				bool dead = Level.instance.characterController.dead;
-				bool flag = currentPlayer == Level.instance.characterController;
+				bool isOurPlayer = currentPlayer == Level.instance.characterController;
 				this.objCatchedText.SetActive(false);
 				bool flag2 = false;
 				// flag2 is always false, so the eye replaces the heart only when AI play is on.
-				bool flag3 = (flag2 && (value || dead)) || SettingsController.instance.playerAI;
-				this.sprSurvivalHeartbit.gameObject.SetActive(!flag3);
-				this.sprSurvivalEye.gameObject.SetActive(flag3);
-				if (flag3 && !flag)
+				bool showEye = (flag2 && (isHanged || dead)) || SettingsController.instance.playerAI;
+				this.sprSurvivalHeartbit.gameObject.SetActive(!showEye);
+				this.sprSurvivalEye.gameObject.SetActive(showEye);
+				if (showEye && !isOurPlayer)
 				{
 					// Spectating status is refreshed each frame with a short 0.075 s lifetime.
 					UIMapTopLine.inst.SetStatus(string.Format("Вы наблюдаете за игроком {0}", currentPlayer.state.username), 0.075f);
