@@ -40,18 +40,15 @@ namespace GameCore.UI.Map
 			this.tails.Dispose();
 			this.playerName.text = ch.state.shortUsername;
 			// AI names are darkened 30% toward black; real players stay white.
-			float num = (!ch.state.ai) ? 0f : 0.3f;
+			float darkValue = (!ch.state.ai) ? darkValuePlayer : darkValueAI;
 			// The same tint is copied to the normal, wounded, stunned and killed icons.
-			this.playerName.color = Color.black * num + Color.white * (1f - num);
+			this.playerName.color = Color.black * darkValue + Color.white * (1f - darkValue);
 			UIWidget component = this.stateNormal.GetComponent<UIWidget>();
 			Color color = this.playerName.color;
-			Color color2 = color;
-			this.stateKilled.GetComponent<UIWidget>().color = color2;
-			Color color3 = color;
-			this.stateStunned.GetComponent<UIWidget>().color = color3;
-			Color color4 = color;
-			this.stateWounded.GetComponent<UIWidget>().color = color4;
-			component.color = color4;
+			this.stateKilled.GetComponent<UIWidget>().color = color;
+			this.stateStunned.GetComponent<UIWidget>().color = color;
+			this.stateWounded.GetComponent<UIWidget>().color = color;
+			component.color = color;
 			this.UpdateState();
 			this.UpdateProgress(0f);
 			// Debug text overrides the name; the null check covers messages arriving after the
