@@ -58,20 +58,20 @@ namespace GameCore.UI.Common
         {
             // A message is taken from the queue only when the label is hidden, so messages never
             // overlap.
-            if ((labelGlobalMessage as UnityEngine.Component).gameObject.activeSelf == false && listOfMessages.Count > 0)
+            if (labelGlobalMessage.gameObject.activeSelf == false && listOfMessages.Count > 0)
             {
                 labelGlobalMessage.text = listOfMessages[0];
                 listOfMessages.RemoveAt(0);
 
-                (labelGlobalMessage as UnityEngine.Component).gameObject.SetActive(true);
+                labelGlobalMessage.gameObject.SetActive(true);
                 currentTimer = 0f;
             }
-            else if ((labelGlobalMessage as UnityEngine.Component).gameObject.activeSelf)
+            else if (labelGlobalMessage.gameObject.activeSelf)
             {
                 // Total life is showTime plus two fades, 3 + 0.25 * 2 = 3.5 seconds.
                 if (currentTimer > (showTime + fadeTime * 2))
                 {
-                    (labelGlobalMessage as UnityEngine.Component).gameObject.SetActive(false);
+                    labelGlobalMessage.gameObject.SetActive(false);
                 }
                 else if (currentTimer < fadeTime)
                 {

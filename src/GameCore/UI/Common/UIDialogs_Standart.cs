@@ -48,7 +48,7 @@ namespace GameCore.UI.Common
             }
         }
         public static UIDialogs_Standart inst { get {
-                if (instValue == null) instValue = ((UnityEngine.Component)UI.Common.UIDialogs.inst).GetComponent<UI.Common.UIDialogs_Standart>();
+                if (instValue == null) instValue = UI.Common.UIDialogs.inst.GetComponent<UI.Common.UIDialogs_Standart>();
                 return instValue;
             } }
         public static bool isDeactivateOnPress = true;
