@@ -20,7 +20,7 @@ public class ArrowAngleDistancer : MonoBehaviour
 		{
 			// Aspect ratio is computed once and cached for all arrows, capped at 1.5 so wide
 			// screens do not push arrows too far sideways.
-			ArrowAngleDistancer.screenProportion = (float)GalvaroComonTool.screenWidth / (float)GalvaroComonTool.screenHeight;
+			ArrowAngleDistancer.screenProportion = GalvaroComonTool.screenWidth / GalvaroComonTool.screenHeight;
 			if (ArrowAngleDistancer.screenProportion > 1.5f)
 			{
 				ArrowAngleDistancer.screenProportion = 1.5f;
@@ -34,6 +34,6 @@ public class ArrowAngleDistancer : MonoBehaviour
 
 	private float AngleToRad(float angle)
 	{
-		return angle / 180f * 3.14159274f;
+		return angle / 180f * Mathf.PI;
 	}
 }
