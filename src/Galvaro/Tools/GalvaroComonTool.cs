@@ -26,7 +26,7 @@ namespace Galvaro.Tools
 		{
 			get 
 			{
-				return screenWidth / (float)screenHeight;
+				return screenWidth / screenHeight;
 			}
 		}
 		
@@ -51,7 +51,6 @@ namespace Galvaro.Tools
 		/// </summary>
 		public static Vector3 GetRelativeLocalPosition(Transform item, Transform relativeAnchor)
 		{
-			string str = item.gameObject.name;
 			Vector3 val = item.localPosition;
 			while(item != null && item != relativeAnchor)
 			{
