@@ -41,10 +41,10 @@ namespace GameCore.UI.Map.Minimap
 		{
 			// Each notification runs its own coroutine; subscriptions are kept in tails so Reset
 			// can drop them.
-			player.notifications.addStream.Listen(new Action<MinimapNotification>(delegate(MinimapNotification notification)
+			player.notifications.addStream.Listen(delegate(MinimapNotification notification)
 			{
 				base.StartCoroutine(this.ShowNotification(notification));
-			}), Priority.Normal).AddTo(this.tails);
+			}, Priority.Normal).AddTo(this.tails);
 		}
 
 		public void Reset()
@@ -98,10 +98,10 @@ namespace GameCore.UI.Map.Minimap
 					this.actions[i].sprArrowBig.color = color;
 					ReactiveUI.SetActiveSafe(this.actions[i].sprArrowBig.gameObject, !this.actions[i].sprArrowSmall.gameObject.activeSelf);
 				}
-				UILabel uILabel = this.texts[i];
-				uILabel.text = ((minimapNotification != null) ? minimapNotification.text : string.Empty);
-				uILabel.color = color;
-				ReactiveUI.SetActiveSafe(uILabel.gameObject, minimapNotification != null);
+				UILabel label = this.texts[i];
+				label.text = ((minimapNotification != null) ? minimapNotification.text : string.Empty);
+				label.color = color;
+				ReactiveUI.SetActiveSafe(label.gameObject, minimapNotification != null);
 				if (minimapNotification != null)
 				{
 					// Converts the world direction to the arrow's screen angle with a 135 degree
