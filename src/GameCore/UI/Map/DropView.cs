@@ -66,10 +66,10 @@ namespace GameCore.UI.Map
 			this.timer += Time.deltaTime;
 			// With dropsMaxTimer 5 and fade 2, the fraction is 0 at 3 s and 1 at 5 s; outside that
 			// span alpha is left unchanged.
-			float num = (this.timer - (this.dropsMaxTimer - this.alphaFadeTime)) / this.alphaFadeTime;
-			if (num >= 0f && num <= 1f)
+			float fraction = (this.timer - (this.dropsMaxTimer - this.alphaFadeTime)) / this.alphaFadeTime;
+			if (fraction >= 0f && fraction <= 1f)
 			{
-				this.ModifyAlphaObject3D(1f - num);
+				this.ModifyAlphaObject3D(1f - fraction);
 			}
 		}
 

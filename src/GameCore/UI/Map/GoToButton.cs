@@ -26,9 +26,9 @@ namespace GameCore.UI.Map
 				return;
 			}
 			GameCore.Common.AudioSystem.AudioManager.Play(GameCore.Common.AudioSystem.AudioList.MenuClick);
-			GameCore.Common.Game.Controller.MoveController component = GameCore.Common.Game.CharController.ourCharController.gameObject.GetComponent<GameCore.Common.Game.Controller.MoveController>();
+			GameCore.Common.Game.Controller.MoveController moveController = GameCore.Common.Game.CharController.ourCharController.gameObject.GetComponent<GameCore.Common.Game.Controller.MoveController>();
 			GameCore.Common.Game.Abilities.Collect ability = GameCore.Data.PlayerObject.ourPlayerObject.GetAbility<GameCore.Common.Game.Abilities.Collect>(false);
-			component.Input(ability, this.drop);
+			moveController.Input(ability, this.drop);
 		}
 
 		private void Update()

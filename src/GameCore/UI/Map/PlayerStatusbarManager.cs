@@ -100,7 +100,7 @@ namespace GameCore.UI.Map
 			IMapObject target = checkResult.target;
 			GameCore.Common.Game.Abilities.AbilityStatus status = checkResult.status;
 			// Statuses at NotReady or above may be routed to our own status bar.
-			bool flag = status >= GameCore.Common.Game.Abilities.AbilityStatus.NotReady;
+			bool isShown = status >= GameCore.Common.Game.Abilities.AbilityStatus.NotReady;
 			// Events for unregistered targets are ignored.
 			if (!this.dictOfTargets.ContainsKey(target.GetUniqueID()))
 			{
@@ -108,7 +108,7 @@ namespace GameCore.UI.Map
 			}
 			// Heal, Free or Recover aimed at our own player go to the personal status bar instead
 			// of a button.
-			if (flag && this.CheckSelfAbility(ability))
+			if (isShown && this.CheckSelfAbility(ability))
 			{
 				return;
 			}

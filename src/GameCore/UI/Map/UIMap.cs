@@ -46,8 +46,8 @@ namespace GameCore.UI.Map
 		/// </summary>
 		public static float GetTimerBeforeStart()
 		{
-			TweenAlpha component = UIMap.inst.labelPrepare.transform.parent.GetComponent<TweenAlpha>();
-			return component.delay + component.duration;
+			TweenAlpha tween = UIMap.inst.labelPrepare.transform.parent.GetComponent<TweenAlpha>();
+			return tween.delay + tween.duration;
 		}
 
 		public void Set(Role plRole)
@@ -61,19 +61,19 @@ namespace GameCore.UI.Map
 			this.joystick.Reset();
 			this.panelPrepare.SetActive(true);
 			this.labelPrepare.text = ((plRole != Role.Survivor) ? "Убей всех жертв!" : "Прячься! Найди выход!");
-			TweenAlpha component = this.labelPrepare.transform.parent.GetComponent<TweenAlpha>();
+			TweenAlpha tween = this.labelPrepare.transform.parent.GetComponent<TweenAlpha>();
 			// The finish handler is added only once, because Set runs every round on the same
 			// pooled panel.
-			if (component.onFinished.Count == 0)
+			if (tween.onFinished.Count == 0)
 			{
-				EventDelegate.Add(component.onFinished, delegate
+				EventDelegate.Add(tween.onFinished, delegate
 				{
 					this.panelMain.SetActive(true);
 					this.panelPrepare.SetActive(false);
 					GalvaroTweensAnimator.PlayFormStart(this.panelMain.GetComponent<TweenAlpha>());
 				});
 			}
-			GalvaroTweensAnimator.PlayFormStart(component);
+			GalvaroTweensAnimator.PlayFormStart(tween);
 		}
 
 		private void Awake()
