@@ -10,7 +10,6 @@ using GameCore.Data;
 using GameCore.UI.Common;
 using Galvaro.Tools;
 using UnityEngine;
-using Time = System.DateTime;
 
 namespace GameCore.UI
 {
@@ -22,7 +21,7 @@ namespace GameCore.UI
     {
         public class LogClass
         {
-            public Time time;
+            public DateTime time;
             public Tag tag = Tag.None;
             public string text;
 
