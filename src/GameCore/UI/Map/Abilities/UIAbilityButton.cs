@@ -137,11 +137,11 @@ namespace GameCore.UI.Map.Abilities
             // Relies on the enum order: each later status includes the earlier ones.
             bool cdRun = status >= AbilityStatus.NotReady;
             bool cdEnded = status >= AbilityStatus.Available;
-            bool allStrogy = status >= AbilityStatus.Active;
+            bool isActive = status >= AbilityStatus.Active;
 
             ReactiveUI.SetActiveSafe(this.container, cdRun);
             // The title is shown only when the ability is aimed at this button's own target.
-            ReactiveUI.SetActiveSafe(this.text, allStrogy && this.ability.target == this.target);
+            ReactiveUI.SetActiveSafe(this.text, isActive && this.ability.target == this.target);
 
             this.button.GetComponent<UI2DSprite>().shader = !cdEnded ? ResourceCollection.ShadersCollection.inst.shaderGray : ResourceCollection.ShadersCollection.inst.shaderColored;
             this.border.shader = !cdEnded ? ResourceCollection.ShadersCollection.inst.shaderGray : ResourceCollection.ShadersCollection.inst.shaderColored;
