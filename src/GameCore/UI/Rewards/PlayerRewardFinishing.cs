@@ -11,7 +11,7 @@ namespace GameCore.UI.Rewards
     public class PlayerRewardFinishing : MonoBehaviour
     {
         public static TwoKeyDictionary<Data.PlayerObject, Data.IMapObject, float> 
-            dictUserRepairGeneratorsPerPlayer = new TwoKeyDictionary<Data.PlayerObject, Data.IMapObject, float>();
+            dictUserWorkPerObject = new TwoKeyDictionary<Data.PlayerObject, Data.IMapObject, float>();
 
         /// <summary>
         /// Stamps the current real time. It is meant to be called repeatedly while repair is in
@@ -19,25 +19,25 @@ namespace GameCore.UI.Rewards
         /// </summary>
         public static void UpdateState(Data.PlayerObject carrier, Data.IMapObject target)
         {
-            if (!dictUserRepairGeneratorsPerPlayer.ContainsKey(carrier))
-                dictUserRepairGeneratorsPerPlayer.Add(carrier, new Dictionary<Data.IMapObject, float>());
+            if (!dictUserWorkPerObject.ContainsKey(carrier))
+                dictUserWorkPerObject.Add(carrier, new Dictionary<Data.IMapObject, float>());
 
-            if (dictUserRepairGeneratorsPerPlayer[carrier].ContainsKey(target))
-                dictUserRepairGeneratorsPerPlayer[carrier][target] = Time.realtimeSinceStartup;
+            if (dictUserWorkPerObject[carrier].ContainsKey(target))
+                dictUserWorkPerObject[carrier][target] = Time.realtimeSinceStartup;
             else
-                dictUserRepairGeneratorsPerPlayer[carrier].Add(target, Time.realtimeSinceStartup);
+                dictUserWorkPerObject[carrier].Add(target, Time.realtimeSinceStartup);
         }
 
         public static bool CheckState(Data.PlayerObject carrier, Data.IMapObject target)
         {
-            if (!dictUserRepairGeneratorsPerPlayer.ContainsKey(carrier))
+            if (!dictUserWorkPerObject.ContainsKey(carrier))
                 return false;
 
-            if (!dictUserRepairGeneratorsPerPlayer[carrier].ContainsKey(target))
+            if (!dictUserWorkPerObject[carrier].ContainsKey(target))
                 return false;
 
             // A player counts as still working if their last stamp is under 0.5s old.
-            return Time.realtimeSinceStartup - dictUserRepairGeneratorsPerPlayer[carrier][target] < 0.5f;
+            return Time.realtimeSinceStartup - dictUserWorkPerObject[carrier][target] < 0.5f;
         }
 
         /// <summary>
