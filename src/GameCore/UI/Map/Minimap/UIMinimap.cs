@@ -1,5 +1,4 @@
 using GameCore.Data;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
